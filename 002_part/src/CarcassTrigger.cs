@@ -114,7 +114,7 @@ public class CarcassTrigger:MonoBehaviour {
 
 			// Skipped if the player left during the waits. A grizzly is sent whenever coyotes are
 			// off.
-			if ((spawnsCoyote||spawnsGrizzly) && !playerExited) missionManager.RegisterStandaloneCarcass(carcassInstance.transform, destroyCoyoteOnEnemyDistance, gameObject, !spawnsCoyote ? CreatureType.grizzly : CreatureType.coyotes);
+			if ((spawnsCoyote||spawnsGrizzly) && !playerExited) missionManager.RegisterStandaloneCarcass(carcassInstance.transform, destroyCoyoteOnEnemyDistance, gameObject, !spawnsCoyote ? CreatureType.Bear : CreatureType.Coyote);
 		}
 	}
 	

@@ -248,7 +248,7 @@ public class CustomizeWolfWindow : MonoBehaviour
         // be at least one thumbnail, or the integer division fails.
         newPelt = GUILayout.Toolbar(selectedPelt, (Texture[])pelts.GetThumbs(), "pelt_icon", (GUILayoutOption[])new GUILayoutOption[2]
         {
-            GUILayout.Height((float)((windowWidth - 2 * guiSkin.window.padding.left) / ((Array)pelts.GetThumbs()).Length)),
+            GUILayout.Height((float)((windowWidth - 2 * guiSkin.window.padding.left) / ((System.Array)pelts.GetThumbs()).Length)),
             GUILayout.Width((float)(windowWidth - 2 * guiSkin.window.padding.left))
         });
         GUILayout.EndHorizontal();

@@ -72,7 +72,7 @@ public class JoinMultiplayerWindow : MonoBehaviour
   
     doGUIStuff					=true;
     privateFlag					=(bool)thePrivateFlag;
-    NetworkController.main.privateFlag							=(bool)thePrivateFlag;
+    NetworkController.privateFlag							=(bool)thePrivateFlag;
     
     if (privateFlag)
     {

@@ -46,7 +46,7 @@ public class NetworkController : MonoBehaviour
     private Hashtable playerNames = new Hashtable();
     public bool doNetworking = false; // is this a multiplayer game?
 
-    public static object main;
+    public static NetworkController main;
     private MissionFSM mission;
     private string statsURL = "http://stats.example/getstats.php";
     private int playerCount = 0;

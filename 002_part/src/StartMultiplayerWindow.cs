@@ -48,7 +48,7 @@ public class StartMultiplayerWindow : UnityEngine.MonoBehaviour
     {
         mainMenu = (MultiplayerWindow)GetComponent(typeof(MultiplayerWindow));
         this.connectionTester = (ServerConnectionTester)UnityEngine.Object.FindObjectOfType(typeof(ServerConnectionTester));
-        GameObject.FindObjectOfType(typeof(QuestAlert)).SendMessage("RegisterListener", this.gameObject);
+        ((QuestAlert)GameObject.FindObjectOfType(typeof(QuestAlert))).SendMessage("RegisterListener", this.gameObject);
         this.windowRect = new UnityEngine.Rect((UnityEngine.Screen.width - this.windowWidth) / 2, (UnityEngine.Screen.height - this.windowHeight) / 2, this.windowWidth, this.windowHeight);
     }
 
@@ -71,7 +71,7 @@ public class StartMultiplayerWindow : UnityEngine.MonoBehaviour
         this.doGUIStuff = true;
         this.password = string.Empty;
         this.privateFlag = (bool)thePrivateFlag;
-        NetworkController.main.privateFlag = (bool)thePrivateFlag;
+        NetworkController.privateFlag = (bool)thePrivateFlag;
         if (this.privateFlag)
         {
             this.windowName = "Start a Private Multiplayer Game";
@@ -129,7 +129,7 @@ public class StartMultiplayerWindow : UnityEngine.MonoBehaviour
             if (!nw.HasValidated())
             {
                 wasOpen = true;
-                GameObject.FindObjectOfType(typeof(QuestAlert)).SendMessage("ShowDialog", 12);
+                ((QuestAlert)GameObject.FindObjectOfType(typeof(QuestAlert))).SendMessage("ShowDialog", 12);
             }
             else if (!(username == null) && nw && (nw.IsValid()))
             {
@@ -139,7 +139,7 @@ public class StartMultiplayerWindow : UnityEngine.MonoBehaviour
             {
                 print("Invalid forum user");
                 wasOpen = true;
-                GameObject.FindObjectOfType(typeof(QuestAlert)).SendMessage("ShowDialog", 9);
+                ((QuestAlert)GameObject.FindObjectOfType(typeof(QuestAlert))).SendMessage("ShowDialog", 9);
             }
         }
         else

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// An elk's behaviour script: SteeringFleeEnemies finds it by type, and it remembers the threat last
+/// detected.
+/// </summary>
+public class ElkFSM:MonoBehaviour {
+	public Transform threat;
+
+	public void OnEnemyDetected(Transform enemy) {
+		threat = enemy;
+	}
+}

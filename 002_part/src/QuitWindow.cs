@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// Asks whether to quit: Quit ends the game, Go Back closes the window.
+/// </summary>
+public class QuitWindow:MonoBehaviour {
+	public GUISkin guiSkin;
+	public bool doGUIStuff = false;
+	Rect windowRect = new Rect(387, 309, 250, 150);
+
+	public void OnGUI() {
+		if (doGUIStuff) {
+			GUI.skin = guiSkin;
+			windowRect = GUI.Window(36, windowRect, WindowFunction, "Quit Game");
+		}
+	}
+
+	public void WindowFunction(int windowID) {
+		GUILayout.Label("Do you really want to quit?");
+		if (GUILayout.Button("Quit"))
+			Application.Quit();
+		if (GUILayout.Button("Go Back"))
+			doGUIStuff = false;
+	}
+}

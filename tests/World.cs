@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using StandIn;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Builds a scene in the stand-in for one test, in a data folder of the tests' own.
+/// </summary>
+static class World
+{
+	static World()
+	{
+		Engine.DataFolder = Path.Combine(Path.GetTempPath(), "standin-tests-" + Environment.ProcessId);
+		Environment.SetEnvironmentVariable("HOME", Engine.DataFolder);
+	}
+
+	/// <summary>An empty scene; objects made after it take part from the next frame.</summary>
+	public static void Empty()
+	{
+		Engine.RegisterLevel(99, () => { });
+		Engine.Start(99);
+	}
+
+	public static GameObject Agent(string name, Vector3 position, params Type[] parts)
+	{
+		var g = new GameObject(name);
+		g.transform.position = position;
+		g.AddComponent<BoidBase>();
+		foreach (var t in parts) g.AddComponent(t);
+		return g;
+	}
+
+	public static Transform Point(Vector3 position)
+	{
+		var g = new GameObject("point");
+		g.transform.position = position;
+		return g.transform;
+	}
+
+	public static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f)
+	{
+		Xunit.Assert.True((expected - actual).magnitude < tolerance, "expected " + expected + ", got " + actual);
+	}
+}
