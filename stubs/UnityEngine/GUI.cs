@@ -75,9 +75,17 @@ namespace UnityEngine
 			sets = values;
 		}
 
+		/// <summary>The frame's lines, then the HUD elements that an active camera with a GUILayer shows.</summary>
 		internal static List<string> EndPass()
 		{
 			if (click != null) Debug.Log("(nothing to click: " + click + ")");
+			var shown = StandIn.Engine.SceneObjects().Where(g => g.active).ToList();
+			if (!shown.Any(g => g.GetComponent<GUILayer>() is GUILayer l && l.enabled)) return lines;
+			foreach (var g in shown)
+			{
+				if (g.GetComponent<GUIText>() is GUIText t && t.enabled && t.text != string.Empty) lines.Add("(hud) " + g.name + ": " + t.text.Replace("\n", " / "));
+				if (g.GetComponent<GUITexture>() is GUITexture x && x.enabled && x.texture != null) lines.Add("(hud) " + g.name + ": [" + x.texture.name + "]");
+			}
 			return lines;
 		}
 

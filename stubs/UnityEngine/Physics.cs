@@ -128,6 +128,7 @@ namespace UnityEngine
 	public static class Physics
 	{
 		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+		static Dictionary<Collider, GameObject> bodies;
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
 		{
@@ -194,13 +195,14 @@ namespace UnityEngine
 		internal static void Simulate()
 		{
 			var all = Colliders();
+			bodies = all.ToDictionary(c => c, Body);
 			var now = new HashSet<(Collider, Collider)>();
 			var contacts = new Dictionary<(Collider, Collider), Vector3>();
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
 				{
 					Collider a = all[i], b = all[j];
-					if (Body(a) == null && Body(b) == null) continue;
+					if (bodies[a] == null && bodies[b] == null || bodies[a] == bodies[b]) continue;
 					if ((a.WorldCenter - b.WorldCenter).magnitude > a.BoundingRadius + b.BoundingRadius) continue;
 					if (!Touch(a, b, out Vector3 point)) continue;
 					now.Add((a, b));
@@ -240,7 +242,7 @@ namespace UnityEngine
 		static void Notify(Collider self, Collider other, bool trigger, string phase, Vector3 point)
 		{
 			var targets = new List<GameObject> { self.gameObject };
-			GameObject body = Body(self);
+			GameObject body = bodies.TryGetValue(self, out var b) ? b : Body(self);
 			if (body != null && body != self.gameObject) targets.Add(body);
 			if (trigger)
 			{

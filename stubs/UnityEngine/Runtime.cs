@@ -270,6 +270,9 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>On a camera, shows the GUIText and GUITexture elements.</summary>
+	public class GUILayer : Behaviour { }
+
 	public class GUIText : Behaviour
 	{
 		public string text = string.Empty;
