@@ -16,6 +16,24 @@ static class World
 		Environment.SetEnvironmentVariable("HOME", Engine.DataFolder);
 	}
 
+	/// <summary>A new run of the start: no stored preferences, saves or hosted games.</summary>
+	public static Host Start(out string output)
+	{
+		if (Directory.Exists(Engine.DataFolder)) Directory.Delete(Engine.DataFolder, true);
+		Directory.CreateDirectory(Engine.DataFolder);
+		var host = new Host();
+		output = host.Begin();
+		return host;
+	}
+
+	/// <summary>Runs the commands as a user types them, and returns what the host printed.</summary>
+	public static string Run(this Host host, params string[] commands)
+	{
+		string output = string.Empty;
+		foreach (var c in commands) output += host.Execute(c);
+		return output;
+	}
+
 	/// <summary>An empty scene; objects made after it take part from the next frame.</summary>
 	public static void Empty()
 	{

@@ -60,7 +60,11 @@ namespace StandIn
 		/// <summary>Empties the scene and every engine state, and loads level, as a new start does.</summary>
 		public static void Start(int level)
 		{
-			foreach (var g in objects) g.destroyed = true;
+			foreach (var g in objects)
+			{
+				g.destroyed = true;
+				foreach (var c in g.components) c.destroyed = true;
+			}
 			objects.Clear(); pendingDestroy.Clear(); coroutines.Clear(); invokes.Clear(); assets.Clear();
 			log.Clear(); screen = new List<string>(); axes.Clear(); buttons.Clear(); keys.Clear();
 			nextButtons.Clear(); nextKeys.Clear(); nextSets.Clear(); nextEvent = null; nextClick = null;
