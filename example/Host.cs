@@ -17,10 +17,10 @@ public class Host
 
 	public bool Quit { get { return Engine.quit; } }
 
-	public string Begin()
+	public string Begin(int level = 0)
 	{
 		Levels.Register();
-		Engine.Start(0);
+		Engine.Start(level);
 		Engine.Frame();
 		return Report();
 	}

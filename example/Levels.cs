@@ -7,7 +7,8 @@ using Object = UnityEngine.Object;
 
 /// <summary>
 /// The scene content of the engine's level files, built in code: level 0 is the title screen,
-/// level 1 the game world with the prefabs the game instantiates. Art is a blank placeholder.
+/// level 1 the game world with the prefabs the game instantiates, level 2 the editor's tree shadow
+/// scene. Art is a blank placeholder.
 /// </summary>
 public static class Levels
 {
@@ -17,6 +18,7 @@ public static class Levels
 	{
 		Engine.RegisterLevel(0, Title);
 		Engine.RegisterLevel(1, GameWorld);
+		Engine.RegisterLevel(2, TreeShadows);
 	}
 
 	static GameObject Make(string name, Vector3 position = default, GameObject parent = null)
@@ -257,7 +259,29 @@ public static class Levels
 		Zone(elk, phys.creatureName, "Bite");
 	}
 
-	static TerrainData Ground()
+	/// <summary>A stranger pack's wolf, met in a social scene.</summary>
+	static NPCWolfDefinition Stranger(string name, GameObject pack, int i)
+	{
+		var wolf = Make(name, pack.transform.position + new Vector3(i * 3, 0, 0), pack);
+		wolf.tag = "SocialWolf";
+		var phys = wolf.AddComponent<Physiology>();
+		phys.creatureType = CreatureType.Wolf;
+		phys.creatureName = name;
+		phys.packName = pack.name;
+		phys.sex = i % 2 == 0 ? Sex.Male : Sex.Female;
+		Zone(wolf, name, "Greet");
+		return wolf.AddComponent<NPCWolfDefinition>();
+	}
+
+	/// <summary>The editor's tree shadow scene: the park's trees under "The Camera".</summary>
+	static void TreeShadows()
+	{
+		Make("Terrain").AddComponent<Terrain>().terrainData = Ground("Park");
+		Make("The Camera", new Vector3(100, 500, 100)).AddComponent<Camera>();
+		Make("Tree Shadow Capturer").AddComponent<TreeShadowCapturer>();
+	}
+
+	static TerrainData Ground(string name)
 	{
 		var rng = new System.Random(1);
 		var trees = Enumerable.Range(0, 60).Select(i => new TreeInstance
@@ -265,7 +289,7 @@ public static class Levels
 			position = new Vector3(0.35f + (float)rng.NextDouble() * 0.3f, 0, 0.35f + (float)rng.NextDouble() * 0.3f),
 			prototypeIndex = i % 6
 		}).ToArray();
-		return new TerrainData { name = "Park", size = new Vector3(2000, 600, 2000), treeInstances = trees };
+		return new TerrainData { name = name, size = new Vector3(2000, 600, 2000), treeInstances = trees };
 	}
 
 	static void GameWorld()
@@ -273,8 +297,8 @@ public static class Levels
 		var skin = Skin();
 		var ground = Make("Terrain");
 		ground.layer = Layers.scape;
-		ground.AddComponent<Terrain>().terrainData = Ground();
-		Engine.assets["Terrain Amethyst Mountain 4 splat"] = Ground();
+		ground.AddComponent<Terrain>().terrainData = Ground("Park");
+		Engine.assets["Terrain Amethyst Mountain 4 splat"] = Ground("Park, 4 splat");
 
 		var main = Make("Main Camera", new Vector3(1000, 5, 990));
 		main.tag = "MainCamera";
@@ -378,10 +402,16 @@ public static class Levels
 
 		var pack = Make("Stranger Pack", new Vector3(1200, 0, 1200));
 		var strangers = pack.AddComponent<NPCPackDefinition>();
-		strangers.packMembers = new[] { "Ash", "Birch" }.Select(n => Make(n, pack.transform.position, pack).AddComponent<NPCWolfDefinition>()).ToArray();
+		strangers.packMembers = new[] { "Ash", "Birch" }.Select((n, i) => Stranger(n, pack, i)).ToArray();
 		var territory = Make("Stranger Territory", pack.transform.position);
 		territory.AddComponent<StrangerWolfTrigger>().npcPackPrefab = strangers;
 		Sphere(territory, 30, true);
+		var marker = Make("Territory Scent", territory.transform.position, territory);
+		var spokes = marker.AddComponent<LayDownScentTrail>();
+		spokes.autoStart = false;
+		spokes.spokeDropSpacing = 2;
+		marker.AddComponent<ParticleEmitter>().maxEnergy = 600;
+		marker.AddComponent<ParticleRenderer>();
 
 		Make("Teleports").AddComponent<Teleports>().teleports = new[] {
 			Make("Teleport Lake", new Vector3(1380, 0, 800)).transform, Make("Teleport Territory", new Vector3(1170, 0, 1170)).transform };

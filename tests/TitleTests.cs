@@ -82,7 +82,7 @@ public class TitleTests
 		World.Near(wolf.transform.position, CompassController.main.transform.position);
 		Assert.Equal("Luna", PlayerPrefs.GetString("Wolf Name"));
 
-		host.Run("button Options", "click New Game", "click NEW SINGLE PLAYER");
+		host.Run("click OK", "click Close", "button Options", "click New Game", "click NEW SINGLE PLAYER");
 		host.Run("frames 1");
 		Assert.Contains("  #1 field: Luna", Engine.screen);
 		Assert.Contains("  #2 toolbar 2: pelt_gray_thumb | pelt_black_thumb | pelt_brown_thumb | pelt_white_thumb", Engine.screen);

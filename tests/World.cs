@@ -34,6 +34,21 @@ static class World
 		return output;
 	}
 
+	/// <summary>A new single-player game with the wolf Luna, past the welcome tutorial.</summary>
+	public static Host InGame()
+	{
+		var host = Start(out _);
+		host.Run("click NEW SINGLE PLAYER", "set 1 Luna", "click Save Wolf & Play Game", "frames 3", "click OK", "click Close");
+		return host;
+	}
+
+	/// <summary>The host command that puts the mouse over a world position.</summary>
+	public static string MouseAt(Vector3 position)
+	{
+		Vector3 p = Camera.main.WorldToScreenPoint(position);
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y);
+	}
+
 	/// <summary>An empty scene; objects made after it take part from the next frame.</summary>
 	public static void Empty()
 	{

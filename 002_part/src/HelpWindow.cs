@@ -1,7 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The interface help text in a window, closed by its button.
+/// The interface help text in a window, closed by its button. The keyboard legend's More Help
+/// opens it and leaves the legend's lock and hidden HUD in place, so outside the options menu
+/// closing it closes the legend's way.
 /// </summary>
 public class HelpWindow:MonoBehaviour {
 	public GUISkin guiSkin;
@@ -18,7 +20,13 @@ public class HelpWindow:MonoBehaviour {
 
 	public void WindowFunction(int windowID) {
 		GUILayout.Label(helpText, "small_text");
-		if (GUILayout.Button("Close"))
+		if (GUILayout.Button("Close")) {
 			doGUIStuff = false;
+			KeyboardLegendWindow legend = (KeyboardLegendWindow)GetComponent(typeof(KeyboardLegendWindow));
+			if (!((OptionsMenu)GetComponent(typeof(OptionsMenu))).doGUIStuff) {
+				legend.doGUIStuff = true;
+				legend.ToggleGUI();
+			}
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 /// <summary>
 /// The mission controller: its state ("Explore", or "DefendCarcass" while scavengers come for the
@@ -38,6 +39,15 @@ public class MissionFSM:MonoBehaviour {
 
 	public void Awake() {
 		main = this;
+	}
+
+	/// <summary>
+	/// A single-player game opens with the welcome tutorial once every script has started.
+	/// </summary>
+	public IEnumerator Start() {
+		yield return null;
+		if (!NetworkController.main.doNetworking)
+			((QuestAlert)FindObjectOfType(typeof(QuestAlert))).ShowTutorial(0);
 	}
 
 	public void RegisterEvent(Event e) {

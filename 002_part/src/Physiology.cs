@@ -33,7 +33,7 @@ public class Physiology:MonoBehaviour {
 
 	public void Recover(float amount) {
 		WolfMeters meters = PlayerMeters();
-		if (meters && isFullHealth())
+		if (meters && isFullHealth() && !meters.full)
 			meters.StartCoroutine(meters.ShowFullMessage());
 		health = Mathf.Min(health + amount, maxHealth);
 		HealthChanged();

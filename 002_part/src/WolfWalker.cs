@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The player's wolf: set up from the stored choices (a loaded game's through LoadSaveGame's
-/// SAVED_ keys), and moved by the player's input while enabled.
+/// SAVED_ keys), and moved by the player's input while enabled. Biting a carcass under the cursor
+/// and within its zone's range eats from it until the wolf moves.
 /// </summary>
 public class WolfWalker:MonoBehaviour {
 	public static WolfWalker singleton;
@@ -11,6 +12,8 @@ public class WolfWalker:MonoBehaviour {
 	public float sustainedDamagePerSecond = 5;
 	public float gallopSpeed = 10;
 	public float turnSpeed = 90; // degrees per second at rotation scale 1
+	public float eatRate = 10; // food taken per second, and health given per second at full health
+	GameObject eating;
 
 	public void Awake() {
 		singleton = this;
@@ -55,6 +58,16 @@ public class WolfWalker:MonoBehaviour {
 		Vector3 pos = transform.position + transform.forward * Input.GetAxis("Vertical") * gallopSpeed * Time.deltaTime;
 		if (Terrain.activeTerrain) pos.y = Terrain.activeTerrain.SampleHeight(pos);
 		transform.position = pos;
+
+		ActionZone zone = Cursor3D.singleton.activeActionZone;
+		if (Input.GetButtonDown("Bite") && zone && zone.actionIsAvailable("Eat") && (zone.transform.position - transform.position).magnitude <= zone.maxRange) {
+			zone.SendMessage("OnBitten", transform);
+			eating = zone.gameObject;
+		}
+		if (eating && Input.GetAxis("Vertical") == 0)
+			eating.SendMessage("EatAndCreditPhysiology", new object[] { eatRate, gameObject, eatRate });
+		else
+			eating = null;
 	}
 
 	public void Teleport(Transform target) {

@@ -115,6 +115,7 @@ namespace StandIn
 			GUI.BeginPass(nextEvent, nextClick, nextSets);
 			nextEvent = null; nextClick = null; nextSets = new Dictionary<int, string>();
 			foreach (var b in Running()) { GUI.changed = false; Dispatch(b, "OnGUI", null, false); }
+			GUI.DrawWindows();
 			screen = GUI.EndPass();
 			DestroyPending();
 			if (pendingLevel.HasValue)

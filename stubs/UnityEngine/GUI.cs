@@ -64,11 +64,13 @@ namespace UnityEngine
 		static string indent = string.Empty, click;
 		static int control;
 		static Dictionary<int, string> sets = new Dictionary<int, string>();
+		static readonly List<(int, WindowFunction, string, GUISkin)> windows = new List<(int, WindowFunction, string, GUISkin)>();
 
 		internal static void BeginPass(Event e, string clickText, Dictionary<int, string> values)
 		{
 			Event.current = e ?? new Event();
 			lines = new List<string>();
+			windows.Clear();
 			indent = string.Empty;
 			control = 0;
 			click = clickText;
@@ -112,14 +114,26 @@ namespace UnityEngine
 
 		internal static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
+		/// <summary>As in the engine, the window's function runs after every script's OnGUI of the pass.</summary>
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text)
 		{
-			Line("== " + text + " ==");
-			string outer = indent;
-			indent += "  ";
-			func(id);
-			indent = outer;
+			windows.Add((id, func, text, skin));
 			return clientRect;
+		}
+
+		internal static void DrawWindows()
+		{
+			foreach (var (id, func, text, windowSkin) in windows)
+			{
+				Line("== " + text + " ==");
+				indent = "  ";
+				skin = windowSkin;
+				changed = false;
+				try { func(id); }
+				catch (Exception e) { StandIn.Engine.LogException(e); }
+				indent = string.Empty;
+			}
+			windows.Clear();
 		}
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) { return Window(id, clientRect, func, text); }
 		public static void FocusWindow(int windowID) { }
