@@ -414,6 +414,6 @@ public static class Levels
 		marker.AddComponent<ParticleRenderer>();
 
 		Make("Teleports").AddComponent<Teleports>().teleports = new[] {
-			Make("Teleport Lake", new Vector3(1380, 0, 800)).transform, Make("Teleport Territory", new Vector3(1170, 0, 1170)).transform };
+			Make("Teleport Lake", new Vector3(1380, 0, 800)).transform, Make("Teleport Territory", new Vector3(1185, 0, 1185)).transform };
 	}
 }

@@ -64,8 +64,9 @@ public class MissionFSM:MonoBehaviour {
 		if (!optionsOpen) stats.timeInGame += Time.deltaTime;
 
 		Transform player = WolfWalker.singleton ? WolfWalker.singleton.transform : null;
-		// Scavengers go once the player is farther than the trigger's distance from their carcass.
-		if (scavengers && player && defendedCarcass && (player.position - defendedCarcass.position).magnitude > scavengerDestroyDistance) {
+		// Scavengers go once their carcass is gone, or the player is farther than the trigger's
+		// distance from it.
+		if (scavengers && player && (!defendedCarcass || (player.position - defendedCarcass.position).magnitude > scavengerDestroyDistance)) {
 			Destroy(scavengers);
 			state = new State("Explore");
 		}
