@@ -252,6 +252,9 @@ public static class Levels
 		elk.AddComponent<WTRSwP>();
 		elk.AddComponent<DeadState>();
 		Body(elk, 0.8f, 2.5f);
+		var body = Make("Body", elk.transform.position, elk);
+		body.AddComponent<SkinnedMeshRenderer>();
+		body.AddComponent<Animation>();
 		var trail = Make("Scent Trail", elk.transform.position, elk);
 		trail.AddComponent<LayDownScentTrail>();
 		trail.AddComponent<ParticleEmitter>().maxEnergy = 600;

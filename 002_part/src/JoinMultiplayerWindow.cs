@@ -355,10 +355,10 @@ public class JoinMultiplayerWindow : MonoBehaviour
 				    GUILayout.Space(10); 
      
 				    
-				    // During Layout and MouseDown the field gets one mask character per password
+				    // During Repaint and MouseDown the field gets one mask character per password
 				    // character. During other events it gets the plain password, so keystrokes
 				    // edit the real text rather than the asterisks.
-				    if ((Event.current.type == EventType.Layout)  ||  (Event.current.type == EventType.MouseDown))
+				    if ((Event.current.type == EventType.Repaint)  ||  (Event.current.type == EventType.MouseDown))
 					    {
 						      strPasswordMask		=String.Empty;
 						      for (var c=0; c < password.Length; c++)
@@ -401,7 +401,7 @@ public class JoinMultiplayerWindow : MonoBehaviour
 				GUILayout.Space(10); 
     
 				    
-				if ((Event.current.type == EventType.Layout) || (Event.current.type == EventType.MouseDown))
+				if ((Event.current.type == EventType.Repaint) || (Event.current.type == EventType.MouseDown))
 				{
 			      strPasswordMask		=String.Empty;
 			      for (var c=0; c < password.Length; c++)

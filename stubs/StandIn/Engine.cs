@@ -23,6 +23,7 @@ namespace StandIn
 		public static string GraphicsDeviceName = Env("STANDIN_GPU_NAME", "Stand-in Graphics");
 		public static string GraphicsDeviceVendor = Env("STANDIN_GPU_VENDOR", "Stand-in");
 		public static bool ShaderSupported = Env("STANDIN_SHADER_SUPPORTED", "1") == "1";
+		public static string Address = Env("STANDIN_ADDRESS", "local:" + Environment.ProcessId);
 		public static ConnectionTesterStatus ConnectionStatus = Enum.Parse<ConnectionTesterStatus>(Env("STANDIN_CONNECTION", "PublicIPIsConnectable"));
 
 		static string Env(string name, string fallback) { return Environment.GetEnvironmentVariable(name) ?? fallback; }

@@ -1,7 +1,7 @@
 // Stand-in for the engine's networking (UnityEngine): all in this process, with no traffic. A
 // server is this process; the master server's host list is a file in the data folder, so a game
-// hosted by one run is listed in another; a connect to a listed host succeeds when its password
-// fits; RPCs run here for the modes that include this process. WWW reads file:// addresses and
+// hosted by one run is listed in another under this run's address (a setting); a connect to a
+// listed host succeeds when its password fits; RPCs run here for the modes that include this process. WWW reads file:// addresses and
 // the community sign-in stand-in, and fails for every other address as an unreachable host does.
 using System;
 using System.Collections.Generic;
@@ -75,7 +75,7 @@ namespace UnityEngine
 		public static NetworkPlayer player { get; private set; }
 		public static NetworkPlayer[] connections { get; private set; } = new NetworkPlayer[0];
 		internal static int maxConnections;
-		internal static string address = "local:" + Environment.ProcessId;
+		internal static string address { get { return Engine.Address; } }
 		static readonly List<Action> events = new List<Action>();
 
 		internal static void Reset()
@@ -114,7 +114,7 @@ namespace UnityEngine
 		{
 			HostData host = MasterServer.Listed().FirstOrDefault(h => IPs.Contains(h.ip[0]) && h.port == remotePort);
 			NetworkConnectionError error = host == null ? NetworkConnectionError.ConnectionFailed
-				: host.password != (password ?? string.Empty) ? NetworkConnectionError.InvalidPassword
+				: host.password != string.Empty && host.password != password ? NetworkConnectionError.InvalidPassword
 				: host.connectedPlayers >= host.playerLimit ? NetworkConnectionError.TooManyConnectedPlayers : NetworkConnectionError.NoError;
 			events.Add(() =>
 			{

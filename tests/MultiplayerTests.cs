@@ -1,0 +1,311 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+public class MultiplayerTests
+{
+	static Host Menu()
+	{
+		var host = World.Start(out _);
+		host.Run("click MULTIPLAYER", "set 1 Beta", "click Save Wolf & Join Game");
+		return host;
+	}
+
+	static void List(params string[] hosts)
+	{
+		// Listed as hosted by process 1, a run that is always alive.
+		File.WriteAllLines(Path.Combine(Engine.DataFolder, "hostlist.txt"), hosts.Select(h => h + "\t1"));
+	}
+
+	[Fact]
+	public void MultiplayerMenuLoadsTheBuiltInWordsAndGoesBack()
+	{
+		var host = World.Start(out string title);
+		Assert.Contains("log: Using built-in words", title);
+		Assert.Contains("wolf", Lexicon.lexicon.Keys.Cast<string>());
+		Assert.Contains("  <Save Wolf & Join Game>", host.Run("click MULTIPLAYER", "set 1 Beta").Split('\n'));
+		host.Run("click Save Wolf & Join Game");
+		foreach (string game in new[] { "  <New Open Game>", "  <New Private Game>", "  <Join Open Game>", "  <Join Private Game>" })
+			Assert.Contains(game, Engine.screen);
+		Assert.Contains("<MULTIPLAYER>", host.Run("click Back to Start Menu"));
+		host.Run("click MULTIPLAYER", "click Save Wolf & Join Game");
+		Assert.Contains("<MULTIPLAYER>", host.Run("key Escape up"));
+	}
+
+	[Fact]
+	public void AGameHostedInOneRunIsJoinedFromAnother()
+	{
+		var host = World.Start(out _);
+		var server = new Process { StartInfo = new ProcessStartInfo("dotnet", "Example.dll") { RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = AppContext.BaseDirectory } };
+		server.StartInfo.Environment["STANDIN_DATA"] = Engine.DataFolder;
+		server.StartInfo.Environment["HOME"] = Engine.DataFolder;
+		server.Start();
+		server.StandardInput.WriteLine("click MULTIPLAYER\nset 1 Alpha\nclick Save Wolf & Join Game\nclick New Private Game\nset 1 Howlers\nset 2 1\nset 3 moon\nclick Start Game");
+		server.StandardInput.Flush();
+		string line;
+		while ((line = server.StandardOutput.ReadLine()) != null && !line.Contains("Re-registering host")) { }
+		try
+		{
+			host.Run("click MULTIPLAYER", "set 1 Beta", "click Save Wolf & Join Game", "click Join Private Game");
+			Assert.Contains("  <Howlers>", Engine.screen);
+			Assert.Contains("  1/3", Engine.screen);
+			Assert.Contains("  Male Leader: Alpha", Engine.screen);
+			host.Run("click Howlers", "set 1 moon");
+			Assert.Contains("  #1 field: ****", Engine.screen);
+			host.Run("click Join Selected Game", "frames 5");
+			Assert.Equal(1, Application.loadedLevel);
+			Assert.True(Network.isClient);
+			Assert.Contains("  Connected to server: Howlers", Engine.screen);
+			Assert.Contains("  Player Beta joined", Engine.screen);
+			Assert.True(WolfWalker.singleton.networkView.isMine);
+			Assert.Contains("howlers", Lexicon.lexicon.Keys.Cast<string>());
+			host.Run("click OK", "click Close", "frames 1000");
+			Assert.DoesNotContain("  Connection Failed", Engine.screen);
+		}
+		finally
+		{
+			server.StandardInput.WriteLine("quit");
+			server.StandardInput.Flush();
+			server.WaitForExit(20000);
+		}
+		Assert.Equal(string.Empty, File.ReadAllText(Path.Combine(Engine.DataFolder, "hostlist.txt")).Trim());
+	}
+
+	[Fact]
+	public void StartingAGameChecksTheNameAndPasswordAndHostsIt()
+	{
+		var host = Menu();
+		host.Run("click New Private Game", "set 1 bad name", "click Start Game");
+		Assert.Contains("  #1 field: FILTERED NAME", Engine.screen);
+		Assert.Contains("  <-- Don't forget to enter your password!", Engine.screen);
+		foreach (string name in new[] { "Pack$", "Pack!", "badword3" })
+		{
+			host.Run("set 1 " + name, "set 3 moon", "click Start Game");
+			Assert.Contains("  #1 field: FILTERED NAME", Engine.screen);
+		}
+		host.Run("set 1 Riverpack1234567890");
+		Assert.Contains("  #1 field: Riverpack1234567", Engine.screen);
+		NetworkController.main.registerMSFrequencyInSecs = 1;
+		host.Run("set 2 3", "click Start Game", "frames 100");
+		Assert.True(Network.isServer);
+		Assert.Equal("moon", Network.incomingPassword);
+		Assert.Equal(4, NetworkController.main.maxPlayers);
+		Assert.Equal(1, Application.loadedLevel);
+		Assert.True(((TogglePlayerName)UnityEngine.Object.FindObjectOfType(typeof(TogglePlayerName))).GetNametagStatus());
+		Assert.Contains("riverpack1234567", Lexicon.lexicon.Keys.Cast<string>());
+		Assert.Contains("stranger", Lexicon.lexicon.Keys.Cast<string>());
+		Assert.Contains("  Server initialized and ready", Engine.screen);
+		Assert.Equal("Riverpack1234567", PlayerPrefs.GetString("Network Game Name"));
+		Assert.Contains("  Multiplayer", Engine.screen);
+		((WolfMeters)UnityEngine.Object.FindObjectOfType(typeof(WolfMeters))).SetMateStatus(true);
+		host.Run("frames 100");
+		Assert.Contains("(hud) wolfMateStatus: [mate_bonus]", Engine.screen);
+		Assert.DoesNotContain(Engine.screen, l => l.StartsWith("(hud) wolfMateStatusBG"));
+		var listed = File.ReadAllLines(Path.Combine(Engine.DataFolder, "hostlist.txt")).Single().Split('\t');
+		Assert.Equal(new[] { "WolfQuest_1.6", "Riverpack1234567", "ML;Beta" }, listed.Take(3));
+	}
+
+	[Fact]
+	public void AnOpenGameNeedsACommunityLoginThatTheSignInAccepts()
+	{
+		var host = Menu();
+		host.Run("click New Open Game", "set 1 Openpack", "set 2 ranger", "set 3 wrong", "click Start Game", "frames 2");
+		Assert.Contains("  Login Not Accepted", Engine.screen);
+		host.Run("click OK");
+		Assert.Contains("  #3 field: *****", Engine.screen);
+		string address = CommunitySignIn.Address;
+		CommunitySignIn.Address = "http://signin.elsewhere.example/";
+		try
+		{
+			host.Run("set 3 howl2009", "click Start Game", "frames 2");
+			Assert.Contains("  No Answer", Engine.screen);
+			host.Run("click OK");
+		}
+		finally { CommunitySignIn.Address = address; }
+		host.Run("click Start Game", "frames 3");
+		Assert.True(Network.isServer);
+		Assert.Equal(string.Empty, Network.incomingPassword);
+		Assert.Equal("ranger", NetworkValidation.GetForumName());
+	}
+
+	[Fact]
+	public void TheJoinListSkipsFullGamesSeparatesPrivateOnesAndFiltersNames()
+	{
+		var host = Menu();
+		List("WolfQuest_1.6\tOpenpack\tFL;Kira\tlocal:a\t38038\t\t4\t1\tFalse",
+			"WolfQuest_1.6\tSecret\tML;Grey\tlocal:b\t38038\tmoon\t3\t2\tFalse",
+			"WolfQuest_1.6\tFullpack\tML;Grey\tlocal:c\t38038\t\t2\t2\tFalse",
+			"WolfQuest_1.6\tbad name\tML;badword4\tlocal:d\t38038\t\t3\t1\tFalse",
+			"WolfQuest_test\tOther\tML;Grey\tlocal:e\t38038\t\t3\t1\tFalse");
+		host.Run("click Join Open Game");
+		Assert.Contains("  Female Leader: Kira", Engine.screen);
+		Assert.Contains("  <FILTERED>", Engine.screen);
+		Assert.Contains("  Male Leader: FILTERED", Engine.screen);
+		Assert.DoesNotContain("  <Fullpack>", Engine.screen);
+		Assert.DoesNotContain("  <Secret>", Engine.screen);
+		Assert.DoesNotContain("  <Other>", Engine.screen);
+		Assert.Contains("  <Join Selected Game> (disabled)", Engine.screen);
+		host.Run("click Openpack", "click Join Selected Game");
+		Assert.Contains("== Join an Open Multiplayer Game ==", Engine.screen);
+		host.Run("click Go Back", "click Join Private Game");
+		Assert.Contains("  <Secret>", Engine.screen);
+		Assert.DoesNotContain("  <Openpack>", Engine.screen);
+		host.Run("click Secret", "click Join Selected Game");
+		Assert.Contains("  <-- Don't forget to enter your password!", Engine.screen);
+		host.Run("click Secret", "set 1 sun", "click Join Selected Game", "frames 3");
+		Assert.Contains("  Connection Failed", Engine.screen);
+		Assert.Contains("<MULTIPLAYER>", host.Run("click OK"));
+		Assert.Equal(0, Application.loadedLevel);
+	}
+
+	[Fact]
+	public void ConnectionTestsGiveTheirMessageNatAndServerState()
+	{
+		var host = Menu();
+		var tester = (ServerConnectionTester)UnityEngine.Object.FindObjectOfType(typeof(ServerConnectionTester));
+		var expected = new (ConnectionTesterStatus, string, bool, bool)[] {
+			(ConnectionTesterStatus.Error, "Problem determining NAT capabilities", true, false),
+			(ConnectionTesterStatus.PrivateIPNoNATPunchthrough, "Cannot do NAT punchthrough, impossible to run a server.", false, false),
+			(ConnectionTesterStatus.PrivateIPHasNATPunchThrough, "NAT punchthrough capable. Enabling NAT punchthrough functionality.", true, true),
+			(ConnectionTesterStatus.PublicIPIsConnectable, "Directly connectable public IP address.", false, true),
+			(ConnectionTesterStatus.PublicIPPortBlocked, "Non-connectble public IP address (port 38038 blocked), open the port to run a server.", false, false),
+			(ConnectionTesterStatus.PublicIPNoServerStarted, "Public IP address but test server not initialized. Your game may still work.", false, true) };
+		try
+		{
+			foreach (var (status, message, nat, ok) in expected)
+			{
+				Engine.ConnectionStatus = status;
+				Network.useNat = true;
+				tester.TestConnectionAndSetNAT(true);
+				Assert.Equal((message, nat, ok), (tester.statusString, Network.useNat, tester.serverOK));
+			}
+			Engine.ConnectionStatus = ConnectionTesterStatus.Undetermined;
+			host.Run("click New Private Game");
+			Assert.Contains("  Network connection test in progress...", Engine.screen);
+			Engine.ConnectionStatus = ConnectionTesterStatus.PublicIPPortBlocked;
+			host.Run("frames 2");
+			Assert.Contains("  Here's what the problem might be: " + expected[4].Item2, Engine.screen);
+			Engine.ConnectionStatus = ConnectionTesterStatus.PublicIPIsConnectable;
+			host.Run("click Retest Network");
+			Assert.Contains("  Game Name (no spaces):", Engine.screen);
+			host.Run("click Go Back");
+			Assert.Contains("== Multiplayer Games ==", Engine.screen);
+
+			var gui = new GameObject("Network Tester").AddComponent<NetworkTester>();
+			gui.doConnectionTester = true;
+			Engine.ConnectionStatus = ConnectionTesterStatus.PrivateIPHasNATPunchThrough;
+			host.Run("frames 1");
+			Assert.Contains("NAT punchthrough capable. Enabling NAT punchthrough functionality.", Engine.screen);
+			Assert.True(Network.useNat);
+			Engine.ConnectionStatus = ConnectionTesterStatus.PublicIPPortBlocked;
+			host.Run("click Retest connection");
+			Assert.Contains("Non-connectble public IP address (port 38038 blocked), running a server is impossible.", Engine.screen);
+			Assert.False(Network.useNat);
+		}
+		finally { Engine.ConnectionStatus = ConnectionTesterStatus.PublicIPIsConnectable; }
+	}
+
+	[Fact]
+	public void NetworkEventsReachTheChatAndLexiconAndEndTheSessionOnFailure()
+	{
+		var host = Menu();
+		host.Run("click New Private Game", "set 1 Denpack", "set 3 moon", "click Start Game", "frames 3", "click OK", "click Close");
+		var net = NetworkController.main;
+		net.OnServerInfo("Grey", "tracker");
+		object remote = new NetworkPlayer();
+		typeof(NetworkPlayer).GetField("index", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(remote, 7);
+		net.OnRegisterClientData((NetworkPlayer)remote, "Kira", string.Empty);
+		host.Run("frames 1");
+		Assert.Contains("  Server hosted by player with wolf name Grey and forum user name tracker", Engine.screen);
+		Assert.Contains("  Player Kira joined", Engine.screen);
+		Assert.True(new[] { "grey", "tracker", "kira" }.All(Lexicon.lexicon.ContainsKey));
+		net.StartCoroutine(net.OnPlayerDisconnected((NetworkPlayer)remote));
+		host.Run("frames 2");
+		Assert.Contains("  Remote player Kira disconnected", Engine.screen);
+
+		var elkBody = GameObject.Find("Elk 0").transform.Find("Body").GetComponent<Renderer>();
+		WolfWalker.singleton.transform.position = new Vector3(1000, 0, 800);
+		host.Run("frames 30");
+		Assert.False(elkBody.enabled);
+		WolfWalker.singleton.transform.position = new Vector3(1000, 0, 1000);
+		host.Run("frames 30");
+		Assert.True(elkBody.enabled);
+
+		net.OnFailedToConnect(NetworkConnectionError.ConnectionBanned);
+		host.Run("frames 1");
+		Assert.Contains("  Not Allowed", Engine.screen);
+		host.Run("click OK", "frames 1");
+		Assert.Equal(0, Application.loadedLevel);
+		Assert.Null(GameObject.Find("Chat Window"));
+		Assert.False(File.Exists(Path.Combine(Engine.DataFolder, "hostlist.txt")) && File.ReadAllText(Path.Combine(Engine.DataFolder, "hostlist.txt")).Contains("Denpack"));
+	}
+
+	[Fact]
+	public void AClientWithoutItsWolfOrServerGoesBackToTheTitle()
+	{
+		var host = Menu();
+		List("WolfQuest_1.6\tLostpack\tML;Grey\tlocal:x\t38038\t\t3\t1\tFalse");
+		host.Run("click Join Open Game", "click Lostpack", "set 1 tracker", "set 2 pawprint", "click Join Selected Game", "frames 3");
+		Assert.True(Network.isClient);
+		Assert.Equal("tracker", NetworkValidation.GetForumName());
+		host.Run("click OK", "click Close");
+		UnityEngine.Object.Destroy(WolfWalker.singleton.gameObject);
+		host.Run("frames 1000");
+		Assert.Contains("  Connection Failed", Engine.screen);
+		host.Run("click OK");
+		Assert.Equal(0, Application.loadedLevel);
+		Assert.False(Network.isClient);
+
+		host.Run("click MULTIPLAYER", "click Join Game", "click Join Open Game", "click Lostpack", "set 1 tracker", "set 2 pawprint", "click Join Selected Game", "frames 3", "click OK", "click Close");
+		NetworkController.main.OnDisconnectedFromServer(NetworkDisconnection.LostConnection);
+		host.Run("frames 1");
+		Assert.Contains("  Game Closed", Engine.screen);
+		host.Run("click OK");
+		Assert.Equal(0, Application.loadedLevel);
+	}
+
+	[Fact]
+	public void EditorShortcutsStartATestServerAndConnectToATypedAddress()
+	{
+		Engine.IsEditor = true;
+		try
+		{
+			var host = World.InGame();
+			host.Run("key F10 down");
+			Assert.True(Network.isServer);
+			Assert.True(WolfWalker.singleton == null);
+			Assert.Contains("WolfQuest_test\tTest game", File.ReadAllText(Path.Combine(Engine.DataFolder, "hostlist.txt")));
+			host.Run("key F11 down");
+			Assert.Contains("#1 field: 192.168.15.10", Engine.screen);
+			Assert.Contains("log: Connected to server, loaded level: 1", host.Run("set 1 " + Engine.Address, "click Connect"));
+		}
+		finally { Engine.IsEditor = false; }
+	}
+
+	[Fact]
+	public void LexiconFiltersChatAndChecksNames()
+	{
+		Lexicon.Populate("run,follow,me\n,the,bite");
+		Lexicon.PopulateBadWords("badword,rudeword,big meanie");
+		Lexicon.PopulateKillStrings(new[] { "?", "!" });
+		Assert.True(Lexicon.badWordPhrases.ContainsKey("big meanie"));
+		Assert.False(Lexicon.badWords.ContainsKey("big"));
+		Assert.Equal("Follow me ??? ", Lexicon.Filter("Follow   me zzzq", new[] { "ing", "ed" }));
+		Assert.Equal("Run bite ", Lexicon.Filter("Run! bite?", new string[0]));
+		Assert.Equal("running bited ", Lexicon.Filter("running bited", new[] { "ning", "ed" }));
+		Assert.Equal("??? ", Lexicon.Filter("rudeworded", new[] { "ed" }));
+		Assert.Equal("??? ", Lexicon.Filter("a s s", new string[0]));
+		Assert.Equal("Shadowmo", Lexicon.FilteredName("Shadowmoon"));
+		Assert.Equal("*NONAME*", Lexicon.FilteredName("xBadWord"));
+		Assert.False(Lexicon.ValidPlayerName("two words"));
+		Assert.True(Lexicon.ValidPlayerName("Kira"));
+		Assert.False(Lexicon.ValidGameName("Pack.One"));
+		Assert.False(Lexicon.ValidGameName("Pack$"));
+		Assert.True(Lexicon.ValidGameName("Packone"));
+		Assert.Equal("badword RUDEWORD! ", Lexicon.FilterBadWord("a badword and RUDEWORD!"));
+	}
+}
