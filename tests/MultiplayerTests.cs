@@ -15,6 +15,9 @@ public class MultiplayerTests
 		return host;
 	}
 
+	static readonly string Listing = NetworkController.gameType + "\t";
+	static readonly string TestListing = NetworkController.gameType.Split('_')[0] + "_test\t";
+
 	static void List(params string[] hosts)
 	{
 		// Listed as hosted by process 1, a run that is always alive.
@@ -106,7 +109,7 @@ public class MultiplayerTests
 		Assert.Contains("(hud) wolfMateStatus: [mate_bonus]", Engine.screen);
 		Assert.DoesNotContain(Engine.screen, l => l.StartsWith("(hud) wolfMateStatusBG"));
 		var listed = File.ReadAllLines(Path.Combine(Engine.DataFolder, "hostlist.txt")).Single().Split('\t');
-		Assert.Equal(new[] { "WolfQuest_1.6", "Riverpack1234567", "ML;Beta" }, listed.Take(3));
+		Assert.Equal(new[] { NetworkController.gameType, "Riverpack1234567", "ML;Beta" }, listed.Take(3));
 	}
 
 	[Fact]
@@ -136,11 +139,11 @@ public class MultiplayerTests
 	public void TheJoinListSkipsFullGamesSeparatesPrivateOnesAndFiltersNames()
 	{
 		var host = Menu();
-		List("WolfQuest_1.6\tOpenpack\tFL;Kira\tlocal:a\t38038\t\t4\t1\tFalse",
-			"WolfQuest_1.6\tSecret\tML;Grey\tlocal:b\t38038\tmoon\t3\t2\tFalse",
-			"WolfQuest_1.6\tFullpack\tML;Grey\tlocal:c\t38038\t\t2\t2\tFalse",
-			"WolfQuest_1.6\tbad name\tML;badword4\tlocal:d\t38038\t\t3\t1\tFalse",
-			"WolfQuest_test\tOther\tML;Grey\tlocal:e\t38038\t\t3\t1\tFalse");
+		List(Listing + "Openpack\tFL;Kira\tlocal:a\t38038\t\t4\t1\tFalse",
+			Listing + "Secret\tML;Grey\tlocal:b\t38038\tmoon\t3\t2\tFalse",
+			Listing + "Fullpack\tML;Grey\tlocal:c\t38038\t\t2\t2\tFalse",
+			Listing + "bad name\tML;badword4\tlocal:d\t38038\t\t3\t1\tFalse",
+			TestListing + "Other\tML;Grey\tlocal:e\t38038\t\t3\t1\tFalse");
 		host.Run("click Join Open Game");
 		Assert.Contains("  Female Leader: Kira", Engine.screen);
 		Assert.Contains("  <FILTERED>", Engine.screen);
@@ -248,7 +251,7 @@ public class MultiplayerTests
 	public void AClientWithoutItsWolfOrServerGoesBackToTheTitle()
 	{
 		var host = Menu();
-		List("WolfQuest_1.6\tLostpack\tML;Grey\tlocal:x\t38038\t\t3\t1\tFalse");
+		List(Listing + "Lostpack\tML;Grey\tlocal:x\t38038\t\t3\t1\tFalse");
 		host.Run("click Join Open Game", "click Lostpack", "set 1 tracker", "set 2 pawprint", "click Join Selected Game", "frames 3");
 		Assert.True(Network.isClient);
 		Assert.Equal("tracker", NetworkValidation.GetForumName());
@@ -278,7 +281,7 @@ public class MultiplayerTests
 			host.Run("key F10 down");
 			Assert.True(Network.isServer);
 			Assert.True(WolfWalker.singleton == null);
-			Assert.Contains("WolfQuest_test\tTest game", File.ReadAllText(Path.Combine(Engine.DataFolder, "hostlist.txt")));
+			Assert.Contains(TestListing + "Test game", File.ReadAllText(Path.Combine(Engine.DataFolder, "hostlist.txt")));
 			host.Run("key F11 down");
 			Assert.Contains("#1 field: 192.168.15.10", Engine.screen);
 			Assert.Contains("log: Connected to server, loaded level: 1", host.Run("set 1 " + Engine.Address, "click Connect"));

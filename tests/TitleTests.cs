@@ -91,7 +91,7 @@ public class TitleTests
 
 	static void Save(string name, System.DateTime written, Vector3 at, string wolfName)
 	{
-		var save = SaveGameFacade.NewSave(Path.Combine(LoadSaveGame.savePath, name + ".wolfquest"));
+		var save = SaveGameFacade.NewSave(Path.Combine(LoadSaveGame.savePath, name + World.SaveExtension));
 		var wolf = new SaveGameFacade.Wolf { location = at, rotation = Quaternion.Euler(0, 90, 0), sex = Sex.Male, name = wolfName, health = 40, energy = 0.5f, peltIndex = 1, speed = 0.9f, strength = 0.3f, stamina = 0.3f, size = 1.02f };
 		var mate = new SaveGameFacade.Wolf { name = "Willow", health = 70, energy = 1, peltIndex = 3 };
 		save.pcData = new SaveGameFacade.PCData { wolf = wolf, experience = 120, stats = new SaveGameFacade.WolfStats { carcassesFed = 3, deaths = 1, timeInGame = 600 }, mate = new SaveGameFacade.MateData { wolf = mate } };
@@ -100,7 +100,7 @@ public class TitleTests
 		save.carcasses.Add(new SaveGameFacade.Carcass { location = new Vector3(1900, 0, 1100), foodValue = 90 });
 		save.strangerWolves.Add(new SaveGameFacade.StrangerWolf { packName = "Stranger Pack", name = "Ash", isAlive = false });
 		save.Persist();
-		File.SetLastWriteTime(Path.Combine(LoadSaveGame.savePath, name + ".wolfquest"), written);
+		File.SetLastWriteTime(Path.Combine(LoadSaveGame.savePath, name + World.SaveExtension), written);
 	}
 
 	[Fact]

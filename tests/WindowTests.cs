@@ -64,7 +64,7 @@ public class WindowTests
 		Assert.Contains("== Save Game ==", Engine.screen);
 		Assert.DoesNotContain("== Save Game ==", host.Run("key Escape up"));
 		host.Run("click Save Game", "set 1 den/one", "click Save");
-		string file = Path.Combine(LoadSaveGame.savePath, "den_one.wolfquest");
+		string file = Path.Combine(LoadSaveGame.savePath, "den_one" + World.SaveExtension);
 		Assert.True(File.Exists(file));
 		var saved = SaveGameFacade.ReadSave(file);
 		Assert.Equal("Luna", saved.pcData.wolf.name);

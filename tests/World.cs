@@ -10,6 +10,9 @@ using UnityEngine;
 /// </summary>
 static class World
 {
+	/// <summary>The saved games' extension, as the game's type names it.</summary>
+	public static readonly string SaveExtension = "." + NetworkController.gameType.Split('_')[0].ToLowerInvariant();
+
 	static World()
 	{
 		Engine.DataFolder = Path.Combine(Path.GetTempPath(), "standin-tests-" + Environment.ProcessId);

@@ -232,7 +232,7 @@ public class WorldTests
 			host.Run("frames 2510");
 			Assert.Equal(10, Directory.GetDirectories(".", "Tree_Shadow_Tiles_row*").Length);
 			Assert.Equal(100, Directory.GetFiles(".", "*.png", SearchOption.AllDirectories).Length);
-			Assert.True(File.Exists("Tree_Shadow_Tiles_row9/WolfQuest_Tree_Shadow_Tile__row9_column9.png"));
+			Assert.True(File.Exists("Tree_Shadow_Tiles_row9/" + new TreeShadowCapturer().baseName + "__row9_column9.png"));
 		}
 		finally { Directory.SetCurrentDirectory(cwd); }
 	}
