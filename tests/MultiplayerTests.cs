@@ -18,10 +18,17 @@ public class MultiplayerTests
 	static readonly string Listing = NetworkController.gameType + "\t";
 	static readonly string TestListing = NetworkController.gameType.Split('_')[0] + "_test\t";
 
+	/// <summary>A process that stays alive while the tests run, standing for another run that hosts games.</summary>
+	static readonly Lazy<Process> OtherRun = new Lazy<Process>(() =>
+	{
+		var p = Process.Start("sleep", "600");
+		AppDomain.CurrentDomain.ProcessExit += (s, e) => p.Kill();
+		return p;
+	});
+
 	static void List(params string[] hosts)
 	{
-		// Listed as hosted by process 1, a run that is always alive.
-		File.WriteAllLines(Path.Combine(Engine.DataFolder, "hostlist.txt"), hosts.Select(h => h + "\t1"));
+		File.WriteAllLines(Path.Combine(Engine.DataFolder, "hostlist.txt"), hosts.Select(h => h + "\t" + OtherRun.Value.Id));
 	}
 
 	[Fact]
@@ -51,6 +58,7 @@ public class MultiplayerTests
 		server.StandardInput.Flush();
 		string line;
 		while ((line = server.StandardOutput.ReadLine()) != null && !line.Contains("Re-registering host")) { }
+		var drained = server.StandardOutput.ReadToEndAsync();
 		try
 		{
 			host.Run("click MULTIPLAYER", "set 1 Beta", "click Save Wolf & Join Game", "click Join Private Game");
@@ -152,6 +160,10 @@ public class MultiplayerTests
 		Assert.DoesNotContain("  <Secret>", Engine.screen);
 		Assert.DoesNotContain("  <Other>", Engine.screen);
 		Assert.Contains("  <Join Selected Game> (disabled)", Engine.screen);
+		File.AppendAllText(Path.Combine(Engine.DataFolder, "hostlist.txt"), Listing + "Latepack\tML;Grey\tlocal:f\t38038\t\t3\t1\tFalse\t" + OtherRun.Value.Id + "\n");
+		Assert.DoesNotContain("  <Latepack>", Engine.screen);
+		host.Run("click Refresh");
+		Assert.Contains("  <Latepack>", Engine.screen);
 		host.Run("click Openpack", "click Join Selected Game");
 		Assert.Contains("== Join an Open Multiplayer Game ==", Engine.screen);
 		host.Run("click Go Back", "click Join Private Game");
