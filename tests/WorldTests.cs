@@ -185,6 +185,15 @@ public class WorldTests
 		host.Run("frames 50");
 		Assert.Equal(100 - 5 - 3 * 49 * 0.02f, Player.health, 2);
 		attack.attacking = false;
+		Object.Destroy(grizzly);
+
+		MissionFSM.main.PlaceCarcass(wolf.position, 100);
+		host.Run("frames 1");
+		var trigger = GameObject.Find("Carcass Trigger");
+		MissionFSM.main.RegisterStandaloneCarcass(((Carcass)Object.FindObjectOfType(typeof(Carcass))).transform, 100, trigger, CreatureType.Bear);
+		float before = Player.health;
+		host.Run("frames 700");
+		Assert.InRange(Player.health, 1f, before - 5);
 
 		var elk = GameObject.Find("Elk 2");
 		var zone = elk.transform.Find("Zone");

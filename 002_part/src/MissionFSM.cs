@@ -3,7 +3,8 @@ using System.Collections;
 
 /// <summary>
 /// The mission controller: its state ("Explore", or "DefendCarcass" while scavengers come for the
-/// player's carcass), the player's stats, the player's deaths and respawns, carcasses and the mate.
+/// player's carcass and bite the player within reach), the player's stats, the player's deaths and
+/// respawns, carcasses and the mate.
 /// </summary>
 public class MissionFSM:MonoBehaviour {
 	public static MissionFSM main;
@@ -27,6 +28,7 @@ public class MissionFSM:MonoBehaviour {
 	public GameObject grizzlyPrefab;
 	public float scavengerSpawnDistance = 40;
 	public float respawnDelay = 5;
+	public float scavengerBiteReach = 3; // scavengers bite while the player is this close
 	public bool socialActive = false; // a stranger pack's territory holds the player
 
 	State state = new State("Explore");
@@ -69,6 +71,11 @@ public class MissionFSM:MonoBehaviour {
 		if (scavengers && player && (!defendedCarcass || (player.position - defendedCarcass.position).magnitude > scavengerDestroyDistance)) {
 			Destroy(scavengers);
 			state = new State("Explore");
+		}
+		if (scavengers && player) {
+			Component[] bites = scavengers.GetComponentsInChildren(typeof(AttackZone));
+			for (int i = 0; i < bites.Length; i++)
+				((AttackZone)bites[i]).attacking = (bites[i].transform.position - player.position).magnitude < scavengerBiteReach;
 		}
 		if (player && !respawnPending && ((Physiology)player.GetComponent(typeof(Physiology))).health <= 0) {
 			stats.deaths++;

@@ -1,6 +1,7 @@
 // Stand-in for the engine's physics and terrain (UnityEngine): capsule, sphere and box colliders,
 // raycasts against them and against the terrain's height field, trigger and collision messages
-// for overlapping colliders each frame (no forces or collision response), layers, and terrain data.
+// each frame for overlapping colliders of which one belongs to a Rigidbody, as in the engine (no
+// forces or collision response), layers, and terrain data.
 using System;
 using System.Collections.Generic;
 using System.Linq;
