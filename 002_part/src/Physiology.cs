@@ -32,11 +32,11 @@ public class Physiology:MonoBehaviour {
 	}
 
 	public void Recover(float amount) {
-		WolfMeters meters = PlayerMeters();
-		if (meters && isFullHealth() && !meters.full)
-			meters.StartCoroutine(meters.ShowFullMessage());
+		bool wasFull = isFullHealth();
 		health = Mathf.Min(health + amount, maxHealth);
-		HealthChanged();
+		WolfMeters meters = HealthChanged();
+		if (meters && wasFull && !meters.full)
+			meters.StartCoroutine(meters.ShowFullMessage());
 	}
 
 	public void Damage(float amount) {
@@ -61,17 +61,16 @@ public class Physiology:MonoBehaviour {
 		HealthChanged();
 	}
 
-	WolfMeters PlayerMeters() {
-		WolfMeters meters = (WolfMeters)FindObjectOfType(typeof(WolfMeters));
-		return meters && meters.phys == this ? meters : null;
-	}
-
-	void HealthChanged() {
+	/// <summary>
+	/// Tells the HUD; returns the meters when they show this creature (the player's wolf).
+	/// </summary>
+	WolfMeters HealthChanged() {
 		SendMessage("SetHealthPercentage", getHealthFraction(), SendMessageOptions.DontRequireReceiver);
-		WolfMeters meters = PlayerMeters();
-		if (meters) {
-			meters.SetHealth(getHealthFraction());
-			meters.SetEnergy(energy);
-		}
+		WolfMeters meters = (WolfMeters)FindObjectOfType(typeof(WolfMeters));
+		if (!meters || meters.phys != this)
+			return null;
+		meters.SetHealth(getHealthFraction());
+		meters.SetEnergy(energy);
+		return meters;
 	}
 }

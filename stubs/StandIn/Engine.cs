@@ -212,7 +212,6 @@ namespace StandIn
 							foreach (var c in t.gameObject.components) c.destroyed = true;
 						}
 						g.transform.parent?.children.Remove(g.transform);
-						objects.RemoveAll(x => x.destroyed);
 					}
 					else if (o is Component c && !(o is Transform))
 					{
@@ -222,6 +221,7 @@ namespace StandIn
 					else if (!(o is Component)) o.destroyed = true;
 				}
 			}
+			objects.RemoveAll(x => x.destroyed);
 			coroutines.RemoveAll(c => c.owner.destroyed);
 			invokes.RemoveAll(i => i.owner.destroyed);
 		}
@@ -260,19 +260,27 @@ namespace StandIn
 			return null;
 		}
 
-		/// <summary>Calls the method and returns its result; an exception is logged, as the engine does.</summary>
+		/// <summary>Calls the method, if b has one that fits; an exception is logged, as the engine does.</summary>
+		static bool TryCall(MonoBehaviour b, string name, object value, bool hasArg, out object result)
+		{
+			result = null;
+			var m = Pick(b.GetType(), name, value, hasArg, out var args);
+			if (m == null) return false;
+			try { result = m.Invoke(b, args); }
+			catch (TargetInvocationException e) { LogException(e.InnerException); }
+			return true;
+		}
+
 		internal static object Call(MonoBehaviour b, string name, object value, bool hasArg)
 		{
-			var m = Pick(b.GetType(), name, value, hasArg, out var args);
-			if (m == null) return null;
-			try { return m.Invoke(b, args); }
-			catch (TargetInvocationException e) { LogException(e.InnerException); return null; }
+			TryCall(b, name, value, hasArg, out object result);
+			return result;
 		}
 
 		internal static bool Dispatch(MonoBehaviour b, string name, object value, bool hasArg)
 		{
-			if (Pick(b.GetType(), name, value, hasArg, out _) == null) return false;
-			if (Call(b, name, value, hasArg) is IEnumerator routine) StartCoroutine(b, routine, null);
+			if (!TryCall(b, name, value, hasArg, out object result)) return false;
+			if (result is IEnumerator routine) StartCoroutine(b, routine, null);
 			return true;
 		}
 
@@ -364,27 +372,28 @@ namespace StandIn
 		static readonly FieldInfo parentField = typeof(Transform).GetField("parentTransform", BindingFlags.Instance | BindingFlags.NonPublic);
 		static void SetParentField(Transform t, Transform parent) { parentField.SetValue(t, parent); }
 
+		/// <summary>The fields of type and its bases up to stop that the engine serializes.</summary>
+		static IEnumerable<FieldInfo> SerializedFields(Type type, Type stop)
+		{
+			for (var t = type; t != stop; t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					if ((f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && !f.IsNotSerialized && Serialized(f.FieldType)) yield return f;
+		}
+
 		/// <summary>Copies the fields the engine would serialize, pointing references into the clone.</summary>
 		static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
 		{
-			for (var t = from.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
-				foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-				{
-					if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.IsNotSerialized || !Serialized(f.FieldType)) continue;
-					f.SetValue(to, Remap(f.GetValue(from), map));
-				}
+			foreach (var f in SerializedFields(from.GetType(), typeof(Component))) f.SetValue(to, Remap(f.GetValue(from), map));
 		}
 
 		/// <summary>A script in a scene has its serialized strings and arrays empty, never null.</summary>
 		internal static void Deserialized(Component c)
 		{
-			for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-				foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-				{
-					if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.IsNotSerialized || f.GetValue(c) != null) continue;
-					if (f.FieldType == typeof(string)) f.SetValue(c, string.Empty);
-					else if (f.FieldType.IsArray && Serialized(f.FieldType)) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-				}
+			foreach (var f in SerializedFields(c.GetType(), typeof(MonoBehaviour)).Where(f => f.GetValue(c) == null))
+			{
+				if (f.FieldType == typeof(string)) f.SetValue(c, string.Empty);
+				else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+			}
 		}
 
 		static bool Serialized(Type t)

@@ -126,8 +126,7 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
-			var targets = transform.SelfAndDescendants().Select(t => t.gameObject).Where(g => g.active).ToArray();
-			if (!Engine.Send(targets, methodName, value) && options == SendMessageOptions.RequireReceiver)
+			if (!Engine.Send(transform.SelfAndDescendants().Select(t => t.gameObject), methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
 
