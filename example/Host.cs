@@ -7,7 +7,7 @@ using StandIn;
 using UnityEngine;
 
 /// <summary>
-/// The host's commands: frames N, click TEXT, set N VALUE, key KEYCODE down|up, button NAME,
+/// The host's commands: frames N, click TEXT, set N VALUE, key KEYCODE down|up, button NAME [down|up],
 /// axis NAME VALUE, mouse X Y, quit. Each input command takes effect in one frame, and a second
 /// frame draws the screen that follows from it.
 /// </summary>
@@ -37,7 +37,7 @@ public class Host
 				case "click": Engine.Click(rest); Engine.Frames(2); break;
 				case "set": var nv = rest.Split(' ', 2); Engine.Set(int.Parse(nv[0]), nv.Length > 1 ? nv[1] : string.Empty); Engine.Frames(2); break;
 				case "key": var kd = rest.Split(' '); Engine.Key(Enum.Parse<KeyCode>(kd[0], true), kd[1] == "down"); Engine.Frames(2); break;
-				case "button": Engine.Button(rest); Engine.Frames(2); break;
+				case "button": if (rest.EndsWith(" down") || rest.EndsWith(" up")) Engine.Hold(rest.Substring(0, rest.LastIndexOf(' ')), rest.EndsWith(" down")); else Engine.Button(rest); Engine.Frames(2); break;
 				case "axis": var av = rest.Split(' '); Engine.Axis(av[0], float.Parse(av[1], CultureInfo.InvariantCulture)); Engine.Frames(2); break;
 				case "mouse": var xy = rest.Split(' '); Engine.Mouse(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)); Engine.Frames(2); break;
 				case "quit": Application.Quit(); break;

@@ -96,7 +96,7 @@ public class TitleTests
 		var mate = new SaveGameFacade.Wolf { name = "Willow", health = 70, energy = 1, peltIndex = 3 };
 		save.pcData = new SaveGameFacade.PCData { wolf = wolf, experience = 120, stats = new SaveGameFacade.WolfStats { carcassesFed = 3, deaths = 1, timeInGame = 600 }, mate = new SaveGameFacade.MateData { wolf = mate } };
 		save.pcData.npcsMetData.Add(new SaveGameFacade.StrangerStatistics { triggerName = "Stranger Pack", npcsMet = 2, dispersalThreshold = 5 });
-		save.carcasses.Add(new SaveGameFacade.Carcass { location = new Vector3(1100, 0, 1100), foodValue = 40 });
+		save.carcasses.Add(new SaveGameFacade.Carcass { location = new Vector3(960, 0, 1040), foodValue = 40 });
 		save.carcasses.Add(new SaveGameFacade.Carcass { location = new Vector3(1900, 0, 1100), foodValue = 90 });
 		save.strangerWolves.Add(new SaveGameFacade.StrangerWolf { packName = "Stranger Pack", name = "Ash", isAlive = false });
 		save.Persist();
@@ -131,6 +131,10 @@ public class TitleTests
 		Assert.Equal(Sex.Female, mate.sex);
 		Assert.Equal(70, mate.health);
 		Assert.True(GameObject.Find("wolfMateStatus").active);
+		Assert.Contains("(hud) Health Meter: [wolfmeter_health/newhealth004]", host.Run("frames 40"));
+		Assert.Contains("(hud) Energy Meter: [wolfmeter_energy/newstrength005]", Engine.screen);
+		wolf.transform.position = new Vector3(960, 0, 1036);
+		host.Run("frames 5");
 		var carcasses = Object.FindObjectsOfType(typeof(Carcass)).Cast<Carcass>().ToList();
 		Assert.Single(carcasses);
 		Assert.Equal(40, carcasses[0].foodPoints);

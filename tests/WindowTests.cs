@@ -28,8 +28,14 @@ public class WindowTests
 		Assert.Contains("== Credits ==", Engine.screen);
 		host.Run("click Close", "click Quit Game");
 		Assert.Contains("Do you really want to quit?", host.Run("frames 1") + string.Join("\n", Engine.screen));
+		host.Run("button Options");
+		Assert.Contains("== Quit Game ==", Engine.screen);
+		Assert.False(WolfWalker.singleton.enabled);
 		host.Run("click Go Back");
 		Assert.DoesNotContain("== Quit Game ==", Engine.screen);
+		host.Run("button Options");
+		Assert.True(WolfWalker.singleton.enabled);
+		host.Run("button Options");
 		host.Run("click New Game");
 		Assert.Equal(0, Application.loadedLevel);
 		host.Run("click NEW SINGLE PLAYER", "click Play Game", "frames 3", "click OK", "click Close", "button Options", "click Quit Game");

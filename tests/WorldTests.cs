@@ -48,6 +48,71 @@ public class WorldTests
 	}
 
 	[Fact]
+	public void BitingHurtsWhileHeldInRangeAndAKillCountsByKindAndLeavesAnElkCarcass()
+	{
+		var host = World.InGame();
+		var elk = GameObject.Find("Elk 0");
+		elk.GetComponent<BoidBase>().maxSpeed = 0;
+		var phys = elk.GetComponent<Physiology>();
+		phys.maxHealth = phys.health = 20;
+		Place(elk.transform.position - new Vector3(0, 0, 8), 0);
+		host.Run("frames 1");
+		host.Run(World.MouseAt(elk.transform.position), "button Bite");
+		Assert.Equal(20, phys.health);
+		Place(elk.transform.position - new Vector3(0, 0, 4), 0);
+		host.Run("frames 1");
+		host.Run(World.MouseAt(elk.transform.position), "button Bite down", "frames 50");
+		Assert.Equal(20 - 10 - 51 * 0.1f, phys.health, 2);
+		Assert.InRange(((PreyData)Object.FindObjectOfType(typeof(PreyData))).lifeMeter.pixelInset.xMax, 50f, 150f);
+		host.Run("button Bite up", "frames 20");
+		Assert.Equal(20 - 10 - 51 * 0.1f, phys.health, 2);
+		Vector3 fell = elk.transform.position;
+		host.Run("button Bite down", "button Bite up", "button Options", "click Player Stats");
+		Assert.Null(GameObject.Find("Elk 0"));
+		var stats = MissionFSM.main.GetPlayerStats();
+		Assert.Equal(new[] { 1, 1, 0 }, new[] { stats.elkHunts, stats.cowElkKilled, stats.bullElkKilled });
+		Assert.Equal("1", Engine.screen[Engine.screen.IndexOf("  Cow Elk Killed:") + 1].Trim());
+
+		var carcass = (Carcass)Object.FindObjectOfType(typeof(Carcass));
+		World.Near(fell, carcass.transform.position);
+		host.Run("click Done", "click Resume Game", World.MouseAt(fell), "button Bite", "frames 50");
+		Assert.Equal(1, stats.carcassesFed);
+		Assert.True(carcass.foodPoints < 100);
+
+		foreach (var prefab in new[] { MissionFSM.main.grizzlyPrefab, MissionFSM.main.coyotePackPrefab })
+		{
+			var scavenger = (GameObject)Object.Instantiate(prefab, WolfWalker.singleton.transform.position + Vector3.forward * 3, Quaternion.identity);
+			var zone = (ActionZone)scavenger.GetComponentInChildren(typeof(ActionZone));
+			zone.target.GetComponent<Physiology>().health = 5;
+			host.Run("frames 1");
+			host.Run(World.MouseAt(zone.transform.position), "button Bite");
+		}
+		Assert.Equal(new[] { 1, 1 }, new[] { stats.grizzliesChasedAway, stats.coyotesKilled });
+	}
+
+	[Fact]
+	public void MovingSpendsEnergyByTheStaminaBonusAndStandingGivesItBack()
+	{
+		var left = new float[2];
+		var meter = new string[2];
+		Host host = null;
+		for (int stamina = 0; stamina < 2; stamina++)
+		{
+			host = World.Start(out _);
+			host.Run("click NEW SINGLE PLAYER", "set 1 Luna", "set 6 " + stamina, "click Save Wolf & Play Game", "frames 3", "click OK", "click Close");
+			host.Run("axis Vertical 1", "frames " + (int)(60 / (WolfWalker.singleton.gallopSpeed * Time.deltaTime)), "axis Vertical 0");
+			meter[stamina] = Engine.screen.Single(l => l.StartsWith("(hud) Energy Meter"));
+			host.Run("button Options", "click Save Game", "set 1 walk", "click Save");
+			left[stamina] = SaveGameFacade.ReadSave(Path.Combine(LoadSaveGame.savePath, "walk" + World.SaveExtension)).pcData.wolf.energy;
+		}
+		Assert.Equal(1 - 60 * 0.005f * 1.2f, left[0], 2);
+		Assert.Equal(1 - 60 * 0.005f * 0.8f, left[1], 2);
+		Assert.NotEqual(meter[0], meter[1]);
+		host.Run("click Resume Game", "frames 200");
+		Assert.InRange(Player.energy, left[1] + 0.09f, left[1] + 0.11f);
+	}
+
+	[Fact]
 	public void LeavingTheTriggerCancelsTheDefenceAndFarScavengersGo()
 	{
 		UnityEngine.Random.seed = 5;
@@ -222,6 +287,10 @@ public class WorldTests
 			var mate = WolfWalker.singleton.mate.GetComponent<Physiology>();
 			Assert.Equal(Sex.Female, mate.sex);
 			Assert.Equal("Test mate", mate.creatureName);
+			Vector3 made = mate.transform.position;
+			host.Run("axis Vertical 1", "frames 100", "axis Vertical 0");
+			Vector3 wolf = WolfWalker.singleton.transform.position;
+			Assert.True((mate.transform.position - wolf).magnitude < (made - wolf).magnitude - 2);
 		}
 		finally { Engine.IsEditor = false; }
 		World.InGame().Run("button Jump");

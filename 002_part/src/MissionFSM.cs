@@ -121,9 +121,18 @@ public class MissionFSM:MonoBehaviour {
 		state = new State("Explore");
 	}
 
+	/// <summary>
+	/// A carcass placed at a carcass trigger's spot is handed to that trigger, which then uses it.
+	/// </summary>
 	public void PlaceCarcass(Vector3 position, float food) {
 		GameObject carcass = (GameObject)Instantiate(carcassPrefab, position, Quaternion.identity);
 		((Carcass)carcass.GetComponentInChildren(typeof(Carcass))).SetFoodPoints(food);
+		foreach (CarcassTrigger trigger in FindObjectsOfType(typeof(CarcassTrigger))) {
+			Vector3 apart = trigger.transform.position - position;
+			apart.y = 0;
+			if (apart.magnitude < 1)
+				trigger.ReplaceCarcassObject(carcass);
+		}
 	}
 
 	public void SetExperience(float experience) {

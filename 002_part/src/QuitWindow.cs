@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Asks whether to quit: Quit ends the game, Go Back closes the window.
+/// Asks whether to quit: Quit ends the game, Go Back closes the window. While open it holds the
+/// options menu as its child window.
 /// </summary>
 public class QuitWindow:MonoBehaviour {
 	public GUISkin guiSkin;
@@ -12,6 +13,7 @@ public class QuitWindow:MonoBehaviour {
 		if (doGUIStuff) {
 			GUI.skin = guiSkin;
 			windowRect = GUI.Window(36, windowRect, WindowFunction, "Quit Game");
+			((OptionsMenu)GetComponent(typeof(OptionsMenu))).childOpen = true;
 		}
 	}
 
@@ -19,7 +21,9 @@ public class QuitWindow:MonoBehaviour {
 		GUILayout.Label("Do you really want to quit?");
 		if (GUILayout.Button("Quit"))
 			Application.Quit();
-		if (GUILayout.Button("Go Back"))
+		if (GUILayout.Button("Go Back")) {
 			doGUIStuff = false;
+			((OptionsMenu)GetComponent(typeof(OptionsMenu))).childOpen = false;
+		}
 	}
 }

@@ -2,10 +2,15 @@ using UnityEngine;
 
 /// <summary>
 /// A wolf's behaviour script: SteeringFleeEnemies finds it by type, and it remembers the threat last
-/// detected. A mate steers toward the player it is set to.
+/// detected. A mate steers toward the player it is set to, the player's wolf from its start.
 /// </summary>
 public class WolfFSM:MonoBehaviour {
 	public Transform threat;
+
+	public void Start() {
+		if (WolfWalker.singleton)
+			SetMate(WolfWalker.singleton.transform);
+	}
 
 	public void OnEnemyDetected(Transform enemy) {
 		threat = enemy;

@@ -71,6 +71,19 @@ public class WolfMeters : MonoBehaviour
 		statusBG.active = false;
 		wolfMeters.SetHealth(1f);
 		wolfMeters.SetEnergy(1f);
+		InvokeRepeating("RefreshMeters", updateRate, updateRate);
+	}
+
+	/// <summary>
+	/// Every updateRate seconds the meters show the player's health and energy as they are now.
+	/// </summary>
+	public void RefreshMeters()
+	{
+		if ((bool)phys)
+		{
+			SetHealth(phys.getHealthFraction());
+			SetEnergy(phys.energy);
+		}
 	}
 
 	public void RegisterListener(GameObject go)

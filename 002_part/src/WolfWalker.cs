@@ -1,9 +1,12 @@
 using UnityEngine;
+using System.Collections;
 
 /// <summary>
 /// The player's wolf: set up from the stored choices (a loaded game's through LoadSaveGame's
-/// SAVED_ keys), and moved by the player's input while enabled. Biting a carcass under the cursor
-/// and within its zone's range eats from it until the wolf moves.
+/// SAVED_ keys), and moved by the player's input while enabled; moving spends energy (less with a
+/// stamina bonus), standing still gives it back. Biting a carcass under the cursor and within its
+/// zone's range eats from it until the wolf moves; biting a creature's zone hurts the creature
+/// while the button is held and it stays in range, and a kill counts in the player's stats.
 /// </summary>
 public class WolfWalker:MonoBehaviour {
 	public static WolfWalker singleton;
@@ -13,7 +16,11 @@ public class WolfWalker:MonoBehaviour {
 	public float gallopSpeed = 10;
 	public float turnSpeed = 90; // degrees per second at rotation scale 1
 	public float eatRate = 10; // food taken per second, and health given per second at full health
+	public float energyPerMetre = 0.005f; // spent with no stamina bonus
+	public float restPerSecond = 0.025f; // regained while standing still
 	GameObject eating;
+	ActionZone biting;
+	ArrayList elkHunted = new ArrayList();
 
 	public void Awake() {
 		singleton = this;
@@ -58,16 +65,55 @@ public class WolfWalker:MonoBehaviour {
 		Vector3 pos = transform.position + transform.forward * Input.GetAxis("Vertical") * gallopSpeed * Time.deltaTime;
 		if (Terrain.activeTerrain) pos.y = Terrain.activeTerrain.SampleHeight(pos);
 		transform.position = pos;
+		Physiology phys = (Physiology)GetComponent(typeof(Physiology));
+		float moved = Mathf.Abs(Input.GetAxis("Vertical")) * gallopSpeed * Time.deltaTime;
+		phys.energy = Mathf.Clamp01(phys.energy + (moved > 0 ? -energyPerMetre * moved * phys.staminaEnergyModifier : restPerSecond * Time.deltaTime));
 
 		ActionZone zone = Cursor3D.singleton.activeActionZone;
 		if (Input.GetButtonDown("Bite") && zone && zone.actionIsAvailable("Eat") && (zone.transform.position - transform.position).magnitude <= zone.maxRange) {
 			zone.SendMessage("OnBitten", transform);
 			eating = zone.gameObject;
 		}
+		if (Input.GetButtonDown("Bite") && zone && zone.actionIsAvailable("Bite") && zone.canTakeDamage && zone.target && (zone.transform.position - transform.position).magnitude <= zone.maxRange) {
+			biting = zone;
+			Bite(initialBiteDamage);
+		}
+		else if (biting && Input.GetButton("Bite") && (biting.transform.position - transform.position).magnitude <= biting.maxRange)
+			Bite(sustainedDamagePerSecond * Time.deltaTime);
+		else
+			biting = null;
 		if (eating && Input.GetAxis("Vertical") == 0)
 			eating.SendMessage("EatAndCreditPhysiology", new object[] { eatRate, gameObject, eatRate });
 		else
 			eating = null;
+	}
+
+	/// <summary>
+	/// Hurts the bitten zone's creature. Each elk bitten counts as a hunt; a creature brought to 0
+	/// counts by its kind (a grizzly as chased away), and a killed elk gives way to a carcass.
+	/// </summary>
+	void Bite(float damage) {
+		Physiology prey = (Physiology)biting.target.GetComponentInChildren(typeof(Physiology));
+		if (!prey || prey.health <= 0)
+			return;
+		SaveGameFacade.WolfStats stats = MissionFSM.main.GetPlayerStats();
+		if (prey.creatureType == CreatureType.Elk && !elkHunted.Contains(prey)) {
+			elkHunted.Add(prey);
+			stats.elkHunts++;
+		}
+		prey.Damage(damage);
+		if (prey.health > 0)
+			return;
+		biting = null;
+		if (prey.creatureType == CreatureType.Elk) {
+			if (prey.sex == Sex.Female) stats.cowElkKilled++;
+			else stats.bullElkKilled++;
+			MissionFSM.main.PlaceCarcass(prey.transform.position, ((Carcass)MissionFSM.main.carcassPrefab.GetComponentInChildren(typeof(Carcass))).maxFoodPoints);
+			Destroy(prey.gameObject);
+		}
+		else if (prey.creatureType == CreatureType.Coyote) stats.coyotesKilled++;
+		else if (prey.creatureType == CreatureType.Hare) stats.haresKilled++;
+		else if (prey.creatureType == CreatureType.Bear) stats.grizzliesChasedAway++;
 	}
 
 	public void Teleport(Transform target) {

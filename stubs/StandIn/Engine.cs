@@ -48,7 +48,7 @@ namespace StandIn
 		internal class Invocation { public MonoBehaviour owner; public string name; public float time, repeat; }
 
 		// Input for the next frame, and the input of this frame.
-		internal static HashSet<string> buttons = new HashSet<string>(), nextButtons = new HashSet<string>();
+		internal static HashSet<string> buttons = new HashSet<string>(), nextButtons = new HashSet<string>(), held = new HashSet<string>();
 		internal static HashSet<string> keys = new HashSet<string>(), nextKeys = new HashSet<string>();
 		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		internal static Vector3 mousePosition;
@@ -67,7 +67,7 @@ namespace StandIn
 				foreach (var c in g.components) c.destroyed = true;
 			}
 			objects.Clear(); pendingDestroy.Clear(); coroutines.Clear(); invokes.Clear(); assets.Clear();
-			log.Clear(); screen = new List<string>(); axes.Clear(); buttons.Clear(); keys.Clear();
+			log.Clear(); screen = new List<string>(); axes.Clear(); buttons.Clear(); held.Clear(); keys.Clear();
 			nextButtons.Clear(); nextKeys.Clear(); nextSets.Clear(); nextEvent = null; nextClick = null;
 			frameCount = 0; time = realtime = 0; timeScale = 1; quit = false; pendingLevel = null;
 			Terrain.activeTerrain = null;
@@ -85,6 +85,7 @@ namespace StandIn
 			if (down) nextKeys.Add(key.ToString().ToLowerInvariant());
 		}
 		public static void Button(string name) { nextButtons.Add(name); }
+		public static void Hold(string name, bool down) { if (down && held.Add(name)) nextButtons.Add(name); else if (!down) held.Remove(name); }
 		public static void Axis(string name, float value) { axes[name] = value; }
 		public static void Mouse(float x, float y) { mousePosition = new Vector3(x, y, 0); }
 

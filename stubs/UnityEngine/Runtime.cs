@@ -68,8 +68,9 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static bool GetButtonDown(string buttonName) { return Engine.buttons.Contains(buttonName); }
-		/// <summary>A host's button press is down and up in the same frame.</summary>
-		public static bool GetButtonUp(string buttonName) { return Engine.buttons.Contains(buttonName); }
+		/// <summary>A host's button press is down and up in the same frame; a held one is down until it is let go.</summary>
+		public static bool GetButtonUp(string buttonName) { return Engine.buttons.Contains(buttonName) && !Engine.held.Contains(buttonName); }
+		public static bool GetButton(string buttonName) { return Engine.buttons.Contains(buttonName) || Engine.held.Contains(buttonName); }
 		public static bool GetKeyDown(string name) { return Engine.keys.Contains(name); }
 		public static float GetAxis(string axisName) { return Engine.axes.TryGetValue(axisName, out float v) ? v : 0; }
 		public static Vector3 mousePosition { get { return Engine.mousePosition; } }
