@@ -125,6 +125,7 @@ public static class Levels
 
 		Alerts(skin);
 		Make("Connection Tester").AddComponent<ServerConnectionTester>();
+		Make("Network Tester").AddComponent<NetworkTester>().doConnectionTester = Application.isEditor;
 		var net = Make("Network Controller");
 		var controller = net.AddComponent<NetworkController>();
 		net.AddComponent<NetworkView>();
@@ -343,7 +344,9 @@ public static class Levels
 		options.AddComponent<HelpWindow>().guiSkin = skin;
 		options.AddComponent<StatsWindow>().guiSkin = skin;
 		options.AddComponent<AveragedFPS>();
-		Make("Chat Window").AddComponent<ChatWindow>().guiSkin = skin;
+		var chat = Make("Chat Window");
+		chat.AddComponent<ChatWindow>().guiSkin = skin;
+		chat.AddComponent<NetworkView>();
 
 		var fence = Make("Outer fence 2k", new Vector3(1000, 0, 1000));
 		foreach (var (side, at, size) in new[] {

@@ -46,42 +46,119 @@ public class MultiplayerTests
 		Assert.Contains("<MULTIPLAYER>", host.Run("key Escape up"));
 	}
 
+	/// <summary>Another run of the start in this data folder, fed commands as a user types them.</summary>
+	sealed class AnotherRun : IDisposable
+	{
+		readonly Process process = new Process { StartInfo = new ProcessStartInfo("dotnet", "Example.dll") { RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = AppContext.BaseDirectory } };
+		public int Id { get { return process.Id; } }
+
+		public AnotherRun(bool editor = false)
+		{
+			process.StartInfo.Environment["STANDIN_DATA"] = process.StartInfo.Environment["HOME"] = Engine.DataFolder;
+			process.StartInfo.Environment["STANDIN_EDITOR"] = editor ? "1" : "0";
+			process.Start();
+		}
+
+		/// <summary>What the run printed for the commands; the host's answer to an unknown command marks the end.</summary>
+		public string Run(params string[] commands)
+		{
+			foreach (string c in commands.Append("sync")) process.StandardInput.WriteLine(c);
+			process.StandardInput.Flush();
+			string output = string.Empty, line;
+			while ((line = process.StandardOutput.ReadLine()) != null && line != "unknown command: sync") output += line + "\n";
+			return output;
+		}
+
+		public void Dispose()
+		{
+			try { Run("quit"); }
+			catch (IOException) { }
+			process.WaitForExit(20000);
+		}
+	}
+
+	/// <summary>Another run, hosting the private game Howlers (2 players, password moon) as the wolf Alpha.</summary>
+	static AnotherRun Hosting()
+	{
+		var alpha = new AnotherRun();
+		alpha.Run("click MULTIPLAYER", "set 1 Alpha", "click Save Wolf & Join Game", "click New Private Game", "set 1 Howlers", "set 3 moon", "click Start Game", "frames 3", "click OK", "click Close");
+		return alpha;
+	}
+
+	static void Join(Host host)
+	{
+		host.Run("click MULTIPLAYER", "set 1 Beta", "click Save Wolf & Join Game", "click Join Private Game", "click Howlers", "set 1 moon", "click Join Selected Game", "frames 2");
+	}
+
 	[Fact]
-	public void AGameHostedInOneRunIsJoinedFromAnother()
+	public void JoinedRunsSeeEachOtherChatAndMoveAndAFullGameRefusesAThird()
 	{
 		var host = World.Start(out _);
-		var server = new Process { StartInfo = new ProcessStartInfo("dotnet", "Example.dll") { RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = AppContext.BaseDirectory } };
-		server.StartInfo.Environment["STANDIN_DATA"] = Engine.DataFolder;
-		server.StartInfo.Environment["HOME"] = Engine.DataFolder;
-		server.Start();
-		server.StandardInput.WriteLine("click MULTIPLAYER\nset 1 Alpha\nclick Save Wolf & Join Game\nclick New Private Game\nset 1 Howlers\nset 2 1\nset 3 moon\nclick Start Game");
-		server.StandardInput.Flush();
-		string line;
-		while ((line = server.StandardOutput.ReadLine()) != null && !line.Contains("Re-registering host")) { }
-		var drained = server.StandardOutput.ReadToEndAsync();
-		try
+		using (var alpha = Hosting())
 		{
 			host.Run("click MULTIPLAYER", "set 1 Beta", "click Save Wolf & Join Game", "click Join Private Game");
-			Assert.Contains("  <Howlers>", Engine.screen);
-			Assert.Contains("  1/3", Engine.screen);
+			Assert.Contains("  1/2", Engine.screen);
 			Assert.Contains("  Male Leader: Alpha", Engine.screen);
-			host.Run("click Howlers", "set 1 moon");
-			Assert.Contains("  #1 field: ****", Engine.screen);
-			host.Run("click Join Selected Game", "frames 5");
-			Assert.Equal(1, Application.loadedLevel);
+			Join(host);
 			Assert.True(Network.isClient);
 			Assert.Contains("  Connected to server: Howlers", Engine.screen);
-			Assert.Contains("  Player Beta joined", Engine.screen);
-			Assert.True(WolfWalker.singleton.networkView.isMine);
-			Assert.Contains("howlers", Lexicon.lexicon.Keys.Cast<string>());
-			host.Run("click OK", "click Close", "frames 1000");
-			Assert.DoesNotContain("  Connection Failed", Engine.screen);
+			Assert.Contains("  Server hosted by wolf: Alpha", Engine.screen);
+			Assert.Contains("Alpha", Engine.screen);
+			var hostWolf = GameObject.FindGameObjectsWithTag("Player").Single(w => !w.networkView.isMine);
+			Assert.False(hostWolf.GetComponent<WolfWalker>().enabled);
+			string hostSees = alpha.Run("frames 2");
+			Assert.Contains("  Remote player connected from: " + Engine.Address, hostSees);
+			Assert.Contains("  Player Beta joined", hostSees);
+			Assert.Contains("\nBeta\n", hostSees);
+
+			host.Run("click OK", "click Close", "set 1 Follow me zzzq");
+			Assert.True(ChatWindow.chatActive);
+			host.Run("key Return up", "set 1  ", "key Return up");
+			Assert.False(ChatWindow.chatActive);
+			Assert.Single(Engine.screen, "  Beta: Follow me ??? ");
+			Assert.Contains("  Beta: Follow me ??? ", alpha.Run("set 1 run wolf", "key Return up"));
+			Assert.Contains("  Alpha: run wolf ", host.Run("frames 1"));
+
+			using (var gamma = new AnotherRun())
+			{
+				gamma.Run("click MULTIPLAYER", "set 1 Gamma", "click Save Wolf & Join Game", "click Join Private Game");
+				string refused = gamma.Run("click Howlers", "set 1 moon", "click Join Selected Game", "frames 2");
+				Assert.Contains("Could not connect to server: TooManyConnectedPlayers", refused);
+				Assert.Contains("  Connection Failed", refused);
+			}
+
+			alpha.Run("axis Vertical 1", "frames 50", "axis Vertical 0");
+			host.Run("frames 10");
+			Assert.True(hostWolf.transform.position.z > 1005);
+			host.Run("quit");
+			Assert.Contains("  Remote player Beta disconnected", alpha.Run("frames 1"));
 		}
-		finally
+	}
+
+	[Fact]
+	public void AJoinerWithoutItsWolfOrItsHostGoesBackToTheTitle()
+	{
+		var host = World.Start(out _);
+		using (var alpha = Hosting())
 		{
-			server.StandardInput.WriteLine("quit");
-			server.StandardInput.Flush();
-			server.WaitForExit(20000);
+			Join(host);
+			host.Run("click OK", "click Close");
+			UnityEngine.Object.Destroy(WolfWalker.singleton.gameObject);
+			host.Run("frames 1000");
+			Assert.Contains("  Connection Failed", Engine.screen);
+			host.Run("click OK");
+			Assert.Equal(0, Application.loadedLevel);
+			Assert.False(Network.isClient);
+			Assert.Contains("  Remote player Beta disconnected", alpha.Run("frames 1"));
+
+			host.Run("click MULTIPLAYER", "click Join Game", "click Join Private Game", "click Howlers", "set 1 moon", "click Join Selected Game", "frames 2");
+			Assert.True(Network.isClient);
+			host.Run("click OK", "click Close");
+			alpha.Run("quit");
+			host.Run("frames 1");
+			Assert.Contains("  Game Closed", Engine.screen);
+			host.Run("click OK");
+			Assert.Equal(0, Application.loadedLevel);
 		}
 		Assert.Equal(string.Empty, File.ReadAllText(Path.Combine(Engine.DataFolder, "hostlist.txt")).Trim());
 	}
@@ -210,18 +287,22 @@ public class MultiplayerTests
 			host.Run("click Go Back");
 			Assert.Contains("== Multiplayer Games ==", Engine.screen);
 
-			var gui = new GameObject("Network Tester").AddComponent<NetworkTester>();
-			gui.doConnectionTester = true;
+			Assert.DoesNotContain("<Retest connection>", host.Run("click Back to Start Menu"));
+			Engine.IsEditor = true;
 			Engine.ConnectionStatus = ConnectionTesterStatus.PrivateIPHasNATPunchThrough;
-			host.Run("frames 1");
-			Assert.Contains("NAT punchthrough capable. Enabling NAT punchthrough functionality.", Engine.screen);
+			host = World.Start(out string title);
+			Assert.Contains("NAT punchthrough capable. Enabling NAT punchthrough functionality.", title);
 			Assert.True(Network.useNat);
 			Engine.ConnectionStatus = ConnectionTesterStatus.PublicIPPortBlocked;
 			host.Run("click Retest connection");
 			Assert.Contains("Non-connectble public IP address (port 38038 blocked), running a server is impossible.", Engine.screen);
 			Assert.False(Network.useNat);
 		}
-		finally { Engine.ConnectionStatus = ConnectionTesterStatus.PublicIPIsConnectable; }
+		finally
+		{
+			Engine.ConnectionStatus = ConnectionTesterStatus.PublicIPIsConnectable;
+			Engine.IsEditor = false;
+		}
 	}
 
 	[Fact]
@@ -238,9 +319,6 @@ public class MultiplayerTests
 		Assert.Contains("  Server hosted by player with wolf name Grey and forum user name tracker", Engine.screen);
 		Assert.Contains("  Player Kira joined", Engine.screen);
 		Assert.True(new[] { "grey", "tracker", "kira" }.All(Lexicon.lexicon.ContainsKey));
-		net.StartCoroutine(net.OnPlayerDisconnected((NetworkPlayer)remote));
-		host.Run("frames 2");
-		Assert.Contains("  Remote player Kira disconnected", Engine.screen);
 
 		var elkBody = GameObject.Find("Elk 0").transform.Find("Body").GetComponent<Renderer>();
 		WolfWalker.singleton.transform.position = new Vector3(1000, 0, 800);
@@ -260,43 +338,24 @@ public class MultiplayerTests
 	}
 
 	[Fact]
-	public void AClientWithoutItsWolfOrServerGoesBackToTheTitle()
-	{
-		var host = Menu();
-		List(Listing + "Lostpack\tML;Grey\tlocal:x\t38038\t\t3\t1\tFalse");
-		host.Run("click Join Open Game", "click Lostpack", "set 1 tracker", "set 2 pawprint", "click Join Selected Game", "frames 3");
-		Assert.True(Network.isClient);
-		Assert.Equal("tracker", NetworkValidation.GetForumName());
-		host.Run("click OK", "click Close");
-		UnityEngine.Object.Destroy(WolfWalker.singleton.gameObject);
-		host.Run("frames 1000");
-		Assert.Contains("  Connection Failed", Engine.screen);
-		host.Run("click OK");
-		Assert.Equal(0, Application.loadedLevel);
-		Assert.False(Network.isClient);
-
-		host.Run("click MULTIPLAYER", "click Join Game", "click Join Open Game", "click Lostpack", "set 1 tracker", "set 2 pawprint", "click Join Selected Game", "frames 3", "click OK", "click Close");
-		NetworkController.main.OnDisconnectedFromServer(NetworkDisconnection.LostConnection);
-		host.Run("frames 1");
-		Assert.Contains("  Game Closed", Engine.screen);
-		host.Run("click OK");
-		Assert.Equal(0, Application.loadedLevel);
-	}
-
-	[Fact]
-	public void EditorShortcutsStartATestServerAndConnectToATypedAddress()
+	public void EditorShortcutsStartATestServerAndConnectToItsTypedAddress()
 	{
 		Engine.IsEditor = true;
 		try
 		{
 			var host = World.InGame();
-			host.Run("key F10 down");
-			Assert.True(Network.isServer);
-			Assert.True(WolfWalker.singleton == null);
-			Assert.Contains(TestListing + "Test game", File.ReadAllText(Path.Combine(Engine.DataFolder, "hostlist.txt")));
-			host.Run("key F11 down");
-			Assert.Contains("#1 field: 192.168.15.10", Engine.screen);
-			Assert.Contains("log: Connected to server, loaded level: 1", host.Run("set 1 " + Engine.Address, "click Connect"));
+			using (var server = new AnotherRun(editor: true))
+			{
+				Assert.Contains("log: Start network server", server.Run("click NEW SINGLE PLAYER", "set 1 Alpha", "click Save Wolf & Play Game", "frames 3", "click OK", "click Close", "key F10 down"));
+				Assert.Contains(TestListing + "Test game", File.ReadAllText(Path.Combine(Engine.DataFolder, "hostlist.txt")));
+				host.Run("key F11 down");
+				Assert.Contains("#1 field: 192.168.15.10", Engine.screen);
+				string output = host.Run("set 1 local:" + server.Id, "click Connect");
+				Assert.Contains("log: Connected to server, loaded level: 1", output);
+				Assert.DoesNotContain("ERROR", output);
+				Assert.True(GameObject.Find("WolfPlayer (Client)").networkView.isMine);
+				Assert.Contains("connected from " + Engine.Address, server.Run("frames 1"));
+			}
 		}
 		finally { Engine.IsEditor = false; }
 	}

@@ -619,8 +619,10 @@ public class NetworkController : MonoBehaviour
         lastError = 0;    // "None" error
         Debug.Log("Connected to server, loaded level: " + Application.loadedLevel);
 
-        ChatWindow.main.SetGameName(hostData.gameName);
-        chat.println("Connected to server: " + hostData.gameName);
+        // The editor's typed address stands for the game's name when no listed game was chosen.
+        string joined = hostData != null ? hostData.gameName : serverIP;
+        ChatWindow.main.SetGameName(joined);
+        chat.println("Connected to server: " + joined);
 
         GameObject wolf = self.CreateNetworkWolf();
         wolf.name = "WolfPlayer (Client)";

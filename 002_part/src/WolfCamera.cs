@@ -12,7 +12,8 @@ public class WolfCamera:MonoBehaviour {
 	bool atStart = true;
 
 	public void Start() {
-		scentCam = GameObject.Find("Scent Camera");
+		// The main camera's child, found even when an earlier wolf has put it away.
+		scentCam = Camera.main.transform.Find("Scent Camera").gameObject;
 		scentToggle = false;
 		scentCam.active = false;
 	}

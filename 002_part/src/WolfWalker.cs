@@ -22,7 +22,16 @@ public class WolfWalker:MonoBehaviour {
 	ActionZone biting;
 	ArrayList elkHunted = new ArrayList();
 
+	/// <summary>
+	/// Another player's wolf in a networked game is moved by its owner: only the local wolf takes
+	/// the input and the camera.
+	/// </summary>
 	public void Awake() {
+		if (!networkView.isMine) {
+			enabled = false;
+			((WolfCamera)GetComponent(typeof(WolfCamera))).enabled = false;
+			return;
+		}
 		singleton = this;
 	}
 
@@ -30,6 +39,16 @@ public class WolfWalker:MonoBehaviour {
 		SetupWolf();
 		SetStatBonuses();
 		((OptionsMenu)FindObjectOfType(typeof(OptionsMenu))).SetWolfWalker(this);
+		if (NetworkController.main.doNetworking)
+			networkView.RPC("SetWolfName", RPCMode.OthersBuffered, ((PlayerNameDisplay)GetComponent(typeof(PlayerNameDisplay))).wolfName);
+	}
+
+	/// <summary>
+	/// The other players' runs show this wolf's name over it.
+	/// </summary>
+	[RPC]
+	public void SetWolfName(string wolfName) {
+		((PlayerNameDisplay)GetComponent(typeof(PlayerNameDisplay))).wolfName = wolfName;
 	}
 
 	public void SetupWolf() {

@@ -71,6 +71,7 @@ namespace StandIn
 			nextButtons.Clear(); nextKeys.Clear(); nextSets.Clear(); nextEvent = null; nextClick = null;
 			frameCount = 0; time = realtime = 0; timeScale = 1; quit = false; pendingLevel = null;
 			Terrain.activeTerrain = null;
+			GUI.focused = string.Empty;
 			PlayerPrefs.Reload();
 			Network.Reset();
 			LoadLevelNow(level, false);
@@ -140,6 +141,9 @@ namespace StandIn
 			loadedLevel = level;
 			toAwake = new List<Behaviour>();
 			levels[level]();
+			int k = 0;
+			foreach (var v in SceneObjects().SelectMany(g => g.components).OfType<NetworkView>().Where(v => v.id.id == 0).ToList())
+				v.id.id = (level + 1) * 1000 + ++k;
 			var wake = toAwake;
 			toAwake = null;
 			foreach (var b in wake.Where(b => b.gameObject.active && !b.gameObject.isPrefab)) Awake(b);

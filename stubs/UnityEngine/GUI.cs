@@ -63,6 +63,8 @@ namespace UnityEngine
 		static List<string> lines = new List<string>();
 		static string indent = string.Empty, click;
 		static int control;
+		static string nextName;
+		internal static string focused = string.Empty;
 		static Dictionary<int, string> sets = new Dictionary<int, string>();
 		static readonly List<(int, WindowFunction, string, GUISkin)> windows = new List<(int, WindowFunction, string, GUISkin)>();
 
@@ -103,12 +105,15 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>Numbers an input control, and gives the host's value for it this pass, if any.</summary>
+		/// <summary>Numbers an input control, and gives the host's value for it this pass, if any: the control then has the keyboard.</summary>
 		internal static string Value(out int number)
 		{
 			number = ++control;
+			string name = nextName ?? string.Empty;
+			nextName = null;
 			if (!sets.TryGetValue(number, out string v)) return null;
 			changed = true;
+			focused = name;
 			return v;
 		}
 
@@ -138,8 +143,9 @@ namespace UnityEngine
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) { return Window(id, clientRect, func, text); }
 		public static void FocusWindow(int windowID) { }
 		public static void BringWindowToFront(int windowID) { }
-		public static void SetNextControlName(string name) { }
-		public static void FocusControl(string name) { }
+		public static void SetNextControlName(string name) { nextName = name; }
+		public static void FocusControl(string name) { focused = name; }
+		public static string GetNameOfFocusedControl() { return focused; }
 		public static void Label(Rect position, string text) { if (!string.IsNullOrEmpty(text)) Line(text); }
 		public static void Box(Rect position, string text) { if (!string.IsNullOrEmpty(text)) Line("[" + text + "]"); }
 	}

@@ -41,6 +41,7 @@ namespace UnityEngine
 		public static void Quit()
 		{
 			Engine.SendToAll("OnApplicationQuit");
+			Network.Close();
 			Engine.quit = true;
 		}
 		/// <summary>Nothing is rendered, so the screenshot is a blank 1x1 PNG.</summary>
