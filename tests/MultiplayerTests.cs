@@ -85,11 +85,6 @@ public class MultiplayerTests
 		return alpha;
 	}
 
-	static void Join(Host host)
-	{
-		host.Run("click MULTIPLAYER", "set 1 Beta", "click Save Wolf & Join Game", "click Join Private Game", "click Howlers", "set 1 moon", "click Join Selected Game", "frames 2");
-	}
-
 	[Fact]
 	public void JoinedRunsSeeEachOtherChatAndMoveAndAFullGameRefusesAThird()
 	{
@@ -99,7 +94,7 @@ public class MultiplayerTests
 			host.Run("click MULTIPLAYER", "set 1 Beta", "click Save Wolf & Join Game", "click Join Private Game");
 			Assert.Contains("  1/2", Engine.screen);
 			Assert.Contains("  Male Leader: Alpha", Engine.screen);
-			Join(host);
+			host.Run("click Howlers", "set 1 moon", "click Join Selected Game", "frames 2");
 			Assert.True(Network.isClient);
 			Assert.Contains("  Connected to server: Howlers", Engine.screen);
 			Assert.Contains("  Server hosted by wolf: Alpha", Engine.screen);
@@ -141,8 +136,7 @@ public class MultiplayerTests
 		var host = World.Start(out _);
 		using (var alpha = Hosting())
 		{
-			Join(host);
-			host.Run("click OK", "click Close");
+			host.Run("click MULTIPLAYER", "set 1 Beta", "click Save Wolf & Join Game", "click Join Private Game", "click Howlers", "set 1 moon", "click Join Selected Game", "frames 2", "click OK", "click Close");
 			UnityEngine.Object.Destroy(WolfWalker.singleton.gameObject);
 			host.Run("frames 1000");
 			Assert.Contains("  Connection Failed", Engine.screen);
