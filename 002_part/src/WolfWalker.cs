@@ -89,15 +89,15 @@ public class WolfWalker:MonoBehaviour {
 		phys.energy = Mathf.Clamp01(phys.energy + (moved > 0 ? -energyPerMetre * moved * phys.staminaEnergyModifier : restPerSecond * Time.deltaTime));
 
 		ActionZone zone = Cursor3D.singleton.activeActionZone;
-		if (Input.GetButtonDown("Bite") && zone && zone.actionIsAvailable("Eat") && (zone.transform.position - transform.position).magnitude <= zone.maxRange) {
+		if (Input.GetButtonDown("Bite") && zone && zone.actionIsAvailable("Eat") && InReach(zone)) {
 			zone.SendMessage("OnBitten", transform);
 			eating = zone.gameObject;
 		}
-		if (Input.GetButtonDown("Bite") && zone && zone.actionIsAvailable("Bite") && zone.canTakeDamage && zone.target && (zone.transform.position - transform.position).magnitude <= zone.maxRange) {
+		if (Input.GetButtonDown("Bite") && zone && zone.actionIsAvailable("Bite") && zone.canTakeDamage && zone.target && InReach(zone)) {
 			biting = zone;
 			Bite(initialBiteDamage);
 		}
-		else if (biting && Input.GetButton("Bite") && (biting.transform.position - transform.position).magnitude <= biting.maxRange)
+		else if (biting && Input.GetButton("Bite") && InReach(biting))
 			Bite(sustainedDamagePerSecond * Time.deltaTime);
 		else
 			biting = null;
@@ -105,6 +105,10 @@ public class WolfWalker:MonoBehaviour {
 			eating.SendMessage("EatAndCreditPhysiology", new object[] { eatRate, gameObject, eatRate });
 		else
 			eating = null;
+	}
+
+	bool InReach(ActionZone zone) {
+		return (zone.transform.position - transform.position).magnitude <= zone.maxRange;
 	}
 
 	/// <summary>
