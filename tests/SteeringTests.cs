@@ -176,6 +176,8 @@ public class SteeringTests
 		Assert.Equal(Vector3.zero, Avoid(avoid));
 		Engine.Frames(1);
 		Assert.Equal(0, TreeColliders());
+		avoid.transform.position = new Vector3(-30, 0, 2100);
+		Assert.Equal(Vector3.zero, Avoid(avoid));
 
 		var learned = Avoid(walker.GetComponent<SteeringAvoidObstacles>());
 		Assert.InRange(learned.z, -1f, -0.5f);

@@ -234,11 +234,18 @@ public class SteeringAvoidObstacles : SteeringBase {
 	}
 	
 	/// <summary>
-	/// Releases this agent's hold on its last cell, but only when that cell has colliders.
+	/// Releases this agent's hold on its last cell, but only when that cell has colliders; the last
+	/// user's release destroys them.
 	/// </summary>
 	private void Death() {
-		if(navMesh[(int)lastNavCoord.x,(int)lastNavCoord.y].colliders != null)
-			--navMesh[(int)lastNavCoord.x,(int)lastNavCoord.y].useCount;
+		UpdateColliders(new Vector2(-1,-1),lastNavCoord);
+	}
+
+	/// <summary>
+	/// Positions before the grid's near edges or beyond its far edges have no cell.
+	/// </summary>
+	private static bool InGrid(Vector2 n) {
+		return n.x >= 0 && n.y >= 0 && (int)n.x < navMesh.GetLength(0) && (int)n.y < navMesh.GetLength(1);
 	}
 
 	/// <summary>
@@ -270,8 +277,8 @@ public class SteeringAvoidObstacles : SteeringBase {
 	/// </summary>
 	private static void UpdateColliders(Vector2 act, Vector2 de) {
 		// Destroy last cell, in this case our actual position becomes dead
-		ArrayList removeList = navMesh[(int)de.x,(int)de.y].colliders;
-		ArrayList addList = navMesh[(int)act.x,(int)act.y].trees;
+		ArrayList removeList = InGrid(de) ? navMesh[(int)de.x,(int)de.y].colliders : null;
+		ArrayList addList = InGrid(act) ? navMesh[(int)act.x,(int)act.y].trees : null;
 		if(removeList != null) {
 			navMesh[(int)de.x,(int)de.y].useCount--;
 			// Clamps so a cell released more often than entered can't go negative.
@@ -311,7 +318,8 @@ public class SteeringAvoidObstacles : SteeringBase {
 		}
 	}
 	
-	private Vector2 lastNavCoord;
+	// Starts outside the grid, so an agent's first update releases no cell.
+	private Vector2 lastNavCoord = new Vector2(-1,-1);
 	private float nextUpdateTime = 0f;
 	private float updateFrequency = 0.1f;
 	private Vector3 lastForce = Vector3.zero;
@@ -331,10 +339,10 @@ public class SteeringAvoidObstacles : SteeringBase {
 			navDirty = false;
 		}
 		int treeCount = 0;
-		// A treeCount of -1 marks a position beyond the grid's far edges.
-		if((int)navCoord.x < navMesh.GetLength(0) && (int)navCoord.y < navMesh.GetLength(1) && navMesh[(int)navCoord.x,(int)navCoord.y].trees != null) {
+		// A treeCount of -1 marks a position outside the grid.
+		if(InGrid(navCoord) && navMesh[(int)navCoord.x,(int)navCoord.y].trees != null) {
 			treeCount = navMesh[(int)navCoord.x,(int)navCoord.y].trees.Count;
-		} else if(((int)navCoord.x >= navMesh.GetLength(0)) || ((int)navCoord.y >= navMesh.GetLength(1))) {
+		} else if(!InGrid(navCoord)) {
 			// Outside navigable bounds
 			treeCount = -1;
 		}
