@@ -189,6 +189,10 @@ public class MultiplayerTests
 		Assert.DoesNotContain(Engine.screen, l => l.StartsWith("(hud) wolfMateStatusBG"));
 		var listed = File.ReadAllLines(Path.Combine(Engine.DataFolder, "hostlist.txt")).Single().Split('\t');
 		Assert.Equal(new[] { NetworkController.gameType, "Riverpack1234567", "ML;Beta" }, listed.Take(3));
+
+		NetworkController.main.registerMSFrequencyInSecs = 5;
+		host.Run("frames 50", "click OK", "click Close", "button Options", "click New Game", "click MULTIPLAYER", "click Join Game", "click New Private Game", "set 1 Riverpack", "set 3 moon", "click Start Game");
+		Assert.DoesNotContain("Re-registering", host.Run("frames 220"));
 	}
 
 	[Fact]
@@ -235,6 +239,8 @@ public class MultiplayerTests
 		Assert.DoesNotContain("  <Latepack>", Engine.screen);
 		host.Run("click Refresh");
 		Assert.Contains("  <Latepack>", Engine.screen);
+		host.Run("click Openpack", "click Refresh");
+		Assert.Contains("  <Join Selected Game> (disabled)", Engine.screen);
 		host.Run("click Openpack", "click Join Selected Game");
 		Assert.Contains("== Join an Open Multiplayer Game ==", Engine.screen);
 		host.Run("click Go Back", "click Join Private Game");
@@ -242,7 +248,9 @@ public class MultiplayerTests
 		Assert.DoesNotContain("  <Openpack>", Engine.screen);
 		host.Run("click Secret", "click Join Selected Game");
 		Assert.Contains("  <-- Don't forget to enter your password!", Engine.screen);
-		host.Run("click Secret", "set 1 sun", "click Join Selected Game", "frames 3");
+		host.Run("click Secret", "set 1 sun");
+		Assert.Contains("  #1 field: ***", Engine.screen);
+		host.Run("click Join Selected Game", "frames 3");
 		Assert.Contains("  Connection Failed", Engine.screen);
 		Assert.Contains("<MULTIPLAYER>", host.Run("click OK"));
 		Assert.Equal(0, Application.loadedLevel);

@@ -61,12 +61,12 @@ public class RuleTests
 		Assert.Null(GameObject.Find("Elk Carcass(Clone)"));
 	}
 
-	static bool Slow(string vendor, string name, bool shader = true)
+	static bool Slow(string vendor, string name, bool shader = true, bool assigned = true)
 	{
 		Engine.GraphicsDeviceVendor = vendor;
 		Engine.GraphicsDeviceName = name;
 		Engine.ShaderSupported = shader;
-		Engine.RegisterLevel(98, () => new GameObject("Graphics Check").AddComponent<DetermineSlowGraphicsCards>().shaderDetectFragmentPrograms = new Shader());
+		Engine.RegisterLevel(98, () => new GameObject("Graphics Check").AddComponent<DetermineSlowGraphicsCards>().shaderDetectFragmentPrograms = assigned ? new Shader() : null);
 		Engine.Start(98);
 		Engine.GraphicsDeviceVendor = "Stand-in";
 		Engine.GraphicsDeviceName = "Stand-in Graphics";
@@ -84,6 +84,7 @@ public class RuleTests
 		Assert.False(Slow("Intel", "GeForce FX 5200"));
 		Assert.True(Slow("ATI Technologies", "Radeon X300 SE"));
 		Assert.False(Slow("NVIDIA Corporation", "GeForce GTX 480"));
+		Assert.True(Slow("Intel", "Intel(R) GMA 950", true, false));
 		Assert.True(Slow("NVIDIA Corporation", "GeForce GTX 480", false));
 		Assert.Contains("Old graphics card detected", Engine.log);
 	}

@@ -69,12 +69,13 @@ public class WindowTests
 		host.Run("axis Vertical 1", "frames 50", "axis Vertical 0", "button Options", "click Save Game");
 		Assert.Contains("== Save Game ==", Engine.screen);
 		Assert.DoesNotContain("== Save Game ==", host.Run("key Escape up"));
+		((NPCPackDefinition)Object.FindObjectOfType(typeof(NPCPackDefinition))).packMembers[0] = null;
 		host.Run("click Save Game", "set 1 den/one", "click Save");
 		string file = Path.Combine(LoadSaveGame.savePath, "den_one" + World.SaveExtension);
 		Assert.True(File.Exists(file));
 		var saved = SaveGameFacade.ReadSave(file);
 		Assert.Equal("Luna", saved.pcData.wolf.name);
-		Assert.Equal(2, saved.strangerWolves.Count);
+		Assert.Single(saved.strangerWolves);
 		Assert.Single(saved.pcData.npcsMetData);
 		host.Run("click Resume Game", "axis Vertical 1", "frames 50", "axis Vertical 0", "button Options", "click Load Game");
 		Assert.Contains("  <den_one>", Engine.screen);

@@ -243,12 +243,16 @@ public class WorldTests
 		var host = World.InGame();
 		var wolf = WolfWalker.singleton.transform;
 		var grizzly = (GameObject)Object.Instantiate(MissionFSM.main.grizzlyPrefab, wolf.position + Vector3.back * 1.5f, Quaternion.identity);
+		var hare = new GameObject("Hare").AddComponent<Physiology>();
+		hare.transform.position = wolf.position + Vector3.back;
+		hare.gameObject.AddComponent<SphereCollider>();
 		host.Run("frames 2");
 		var attack = grizzly.GetComponentInChildren(typeof(AttackZone)).GetComponent<AttackZone>();
 		Assert.Equal(100, Player.health);
 		attack.attacking = true;
 		host.Run("frames 50");
 		Assert.Equal(100 - 5 - 3 * 49 * 0.02f, Player.health, 2);
+		Assert.Equal(Player.health, hare.health, 2);
 		attack.attacking = false;
 		Object.Destroy(grizzly);
 

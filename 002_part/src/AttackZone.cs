@@ -27,11 +27,13 @@ public class AttackZone:MonoBehaviour {
 
 	public void Update() {
 		if (attacking) {
+			// Every threat inside when the attack begins takes the initial blow.
+			float damage = wasAttacking?damagePerSecond*Time.deltaTime:damageOnEntrance;
 			for (int i = 0; i < threats.length; i++) {
 				// Colliders destroyed while inside stay in the list, so empty entries are skipped.
 				Collider threat = threats[i] as Collider;
 				if(threat)
-					threat.gameObject.BroadcastMessage("Damage", (wasAttacking?damagePerSecond*Time.deltaTime:damageOnEntrance), SendMessageOptions.DontRequireReceiver);
+					threat.gameObject.BroadcastMessage("Damage", damage, SendMessageOptions.DontRequireReceiver);
 				wasAttacking = true;
 			}
 		}

@@ -58,7 +58,7 @@ public class Carcass:MonoBehaviour {
 	public void ReduceNetworkPoints(NetworkViewID vid, float fp) {
 		if (vid == networkView.viewID) {
 			foodPoints = Mathf.Max(foodPoints - fp, 0);
-			if (foodPoints <= 0) StartCoroutine(Vanish());
+			if (foodPoints <= 0 && !vanishing) StartCoroutine(Vanish());
 			
 			//adjust texture
 			StartCoroutine(SetTexture());
@@ -94,7 +94,7 @@ public class Carcass:MonoBehaviour {
 	
 	public void Eat(float fp) {
 		foodPoints = Mathf.Max(foodPoints - fp, 0);
-		if (foodPoints <= 0) StartCoroutine(Vanish());
+		if (foodPoints <= 0 && !vanishing) StartCoroutine(Vanish());
 		
 		//adjust texture
 		StartCoroutine(SetTexture());

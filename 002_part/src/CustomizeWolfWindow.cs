@@ -185,11 +185,11 @@ public class CustomizeWolfWindow : MonoBehaviour
                 getPrefs();
             }
             saveString = string.Empty;
-            focus = false;
+            focus = true;
         }
         else
         {
-            focus = true;
+            focus = false;
         }
         doGUIStuff = !doGUIStuff;
     }
@@ -410,11 +410,11 @@ public class CustomizeWolfWindow : MonoBehaviour
             sexChanged = false;
         }
         // Strength 0.5 gives scale 1.0, and male strength 1.0 gives 1.1. Female strength 0.5 gives
-        // 0.9. This uses the unclamped newStrength.
-        newScale = (newStrength - 0.5f) * 0.2f + 1f - sexScale;
+        // 0.9. This uses newStrength clamped as below.
+        newScale = (Mathf.Clamp(newStrength, 0f, 1f - sexScale) - 0.5f) * 0.2f + 1f - sexScale;
         transform.localScale = new Vector3(newScale, newScale, newScale);
         // This is the budget left for stamina plus speed. For example, strength 0.8 leaves 0.7.
-        float num = totalBonus - newStrength;
+        float num = totalBonus - Mathf.Clamp(newStrength, 0f, 1f - sexScale);
         // The block also runs when the sex switches to female, so strength gets clamped to 0.9.
         if (selectedStrength != newStrength || (sexChanged && selectedSex != 0))
         {

@@ -97,7 +97,7 @@ public class DetermineSlowGraphicsCards : MonoBehaviour
             Debug.Log((object)"Missing References in Terrain Performance!");
         }
         lowerDetail = false;
-        if (!shaderDetectFragmentPrograms.isSupported)
+        if (shaderDetectFragmentPrograms && !shaderDetectFragmentPrograms.isSupported)
         {
             Debug.Log((object)"Old graphics card detected");
             lowerDetail = true;

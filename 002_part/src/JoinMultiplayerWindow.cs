@@ -464,6 +464,8 @@ public class JoinMultiplayerWindow : MonoBehaviour
 				   			// on the next pass.
 				   			roleIndexForHost = new Hashtable();
 				   			filtered=null;
+				   			// The new list may not hold the selected game at the same index.
+				   			selectedGame=-1;
 			    }
         	GUILayout.FlexibleSpace();
 

@@ -48,6 +48,7 @@ public class LayDownScentTrail : MonoBehaviour {
       }
       else {
         print ("couldn't find a Physiology script!");
+        CancelInvoke("LayScent");
         this.enabled = false; // disable myself
       }
     }

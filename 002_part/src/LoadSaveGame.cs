@@ -207,7 +207,7 @@ public class LoadSaveGame : MonoBehaviour
 				}
 			} else {
 				// toggle save menu based on player input
-				if ( (selectSaveFile && GUILayout.Button("Save", GUILayout.Width(70))) || (Event.current.keyCode == KeyCode.Return && Event.current.type == EventType.KeyUp)) {
+				if (((selectSaveFile && GUILayout.Button("Save", GUILayout.Width(70))) || (Event.current.keyCode == KeyCode.Return && Event.current.type == EventType.KeyUp)) && saveField != string.Empty) {
 					Event.current.Use();  // eat the key
 					// The extension is appended here, so saveField never contains it.
 					Save(saveField + ".wolfquest");
@@ -524,6 +524,7 @@ public class LoadSaveGame : MonoBehaviour
 			for(int memberIndex = 0; memberIndex < pack.packMembers.Length; memberIndex++) {
 				if(!pack.packMembers[memberIndex]) {
 					print("No member here!");
+					continue;
 				}
 				
 				var wolfer = new SaveGameFacade.StrangerWolf();

@@ -8,7 +8,7 @@ public class NPCPackDefinition:MonoBehaviour {
 
 	public NPCWolfDefinition GetMemberByName(string memberName) {
 		for (int i = 0; i < packMembers.Length; i++)
-			if (packMembers[i].gameObject.name == memberName)
+			if (packMembers[i] && packMembers[i].gameObject.name == memberName)
 				return packMembers[i];
 		return null;
 	}

@@ -18,6 +18,7 @@ public class NetworkController : MonoBehaviour
     public static string gameType = "WolfQuest_1.6";
     public static int mainGameLevel = 1;
     private bool doRegistration = false;
+    private Coroutine registerLoop;
     public static bool privateFlag = false;
 
     public int maxPlayers = 0;
@@ -141,8 +142,7 @@ public class NetworkController : MonoBehaviour
 
     public IEnumerator ReRegister(string gameType, string gameName, string parameters)
     {
-        // The flag is checked only after each wait, so clearing doRegistration ends the loop
-        // within registerMSFrequencyInSecs (120 s by default).
+        // StopRegister ends the loop at once; the flag is also checked after each wait.
         while (((NetworkController)main).doRegistration)
         {
             MasterServer.RegisterHost(gameType, gameName, parameters);
@@ -159,7 +159,7 @@ public class NetworkController : MonoBehaviour
         print("Starting MS re-register at " + Time.time);
         if (doRegistration) self.StopRegister();
         doRegistration = true;
-        StartCoroutine(self.ReRegister(gameType, gameName, parameters));
+        registerLoop = StartCoroutine(self.ReRegister(gameType, gameName, parameters));
     }
 
 
@@ -171,7 +171,7 @@ public class NetworkController : MonoBehaviour
             doRegistration = false;
         }
 
-        StopCoroutine("ReRegister");
+        if (registerLoop != null) StopCoroutine(registerLoop);
     }
 
 
@@ -313,7 +313,7 @@ public class NetworkController : MonoBehaviour
         // Keeps one controller across level loads: the first instance becomes main, and any later
         // copy loaded with a scene destroys itself.
         if ((NetworkController)main == null) main = this; // first instantiation: make this the main object
-        else if ((NetworkController)main != this) Destroy(gameObject);    // remove freshest object
+        else if ((NetworkController)main != this) { Destroy(gameObject); yield break; }    // remove freshest object
 
         ((QuestAlert)GameObject.FindObjectOfType(typeof(QuestAlert))).RegisterListener(gameObject);
 

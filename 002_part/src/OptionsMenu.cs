@@ -124,12 +124,12 @@ public class OptionsMenu : MonoBehaviour
 		{
 			return;
 		}
-		WindowManager.otherIsOpen = !WindowManager.otherIsOpen;
 		// While a load or save file picker is showing, the menu's open state is left unchanged.
 		if (LoadSaveGame.selectLoadFile || LoadSaveGame.selectSaveFile)
 		{
 			return;
 		}
+		WindowManager.otherIsOpen = !WindowManager.otherIsOpen;
 		if (!doGUIStuff && (bool)walker && ((Behaviour)walker).enabled)
 		{
 			controlsWereOn = true;
@@ -277,7 +277,7 @@ public class OptionsMenu : MonoBehaviour
 		GUILayout.Space((float)buttonVSpace);
 		// Load and save are offered only offline, when the mission manager allows it and no
 		// respawn is pending. Otherwise disabled buttons keep the layout the same.
-		if (!RuntimeServices.ToBool(RuntimeServices.GetProperty(NetworkController.main, "doNetworking")) && missionManager.GetLoadSaveLock() && !missionManager.GetRespawnStatus())
+		if (!RuntimeServices.ToBool(RuntimeServices.GetProperty(NetworkController.main, "doNetworking")) && (bool)missionManager && missionManager.GetLoadSaveLock() && !missionManager.GetRespawnStatus())
 		{
 			if (GUILayout.Button("Load Game", new GUILayoutOption[0]))
 			{

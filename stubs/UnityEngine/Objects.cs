@@ -216,6 +216,7 @@ namespace UnityEngine
 		{
 			foreach (var c in Engine.coroutines.Where(c => c.owner == this && c.methodName == methodName)) c.done = true;
 		}
+		public void StopCoroutine(Coroutine routine) { routine.done = true; }
 
 		public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.Invocation { owner = this, name = methodName, time = Time.time + time }); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate)
