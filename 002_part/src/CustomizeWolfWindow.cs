@@ -411,10 +411,11 @@ public class CustomizeWolfWindow : MonoBehaviour
         }
         // Strength 0.5 gives scale 1.0, and male strength 1.0 gives 1.1. Female strength 0.5 gives
         // 0.9. This uses newStrength clamped as below.
-        newScale = (Mathf.Clamp(newStrength, 0f, 1f - sexScale) - 0.5f) * 0.2f + 1f - sexScale;
+        float clampedStrength = Mathf.Clamp(newStrength, 0f, 1f - sexScale);
+        newScale = (clampedStrength - 0.5f) * 0.2f + 1f - sexScale;
         transform.localScale = new Vector3(newScale, newScale, newScale);
         // This is the budget left for stamina plus speed. For example, strength 0.8 leaves 0.7.
-        float num = totalBonus - Mathf.Clamp(newStrength, 0f, 1f - sexScale);
+        float num = totalBonus - clampedStrength;
         // The block also runs when the sex switches to female, so strength gets clamped to 0.9.
         if (selectedStrength != newStrength || (sexChanged && selectedSex != 0))
         {
