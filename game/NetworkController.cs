@@ -60,7 +60,7 @@ public class NetworkController : MonoBehaviour
         {
             // In single player any transform tagged Player counts as local; main must already be
             // set.
-            if (!((NetworkController)main).doNetworking)
+            if (!main.doNetworking)
             {    // single player
                 return true;
             }
@@ -78,18 +78,18 @@ public class NetworkController : MonoBehaviour
     {
         // The search runs only while no player is cached; if several transforms qualify, the last
         // one found is kept, and null is returned when none does.
-        if (!((NetworkController)main).localPlayer)
+        if (!main.localPlayer)
         {
             var players = GameObject.FindGameObjectsWithTag("Player");
             for (int i = 0; i < players.Length; i++)
             {
                 if (IsLocalPlayer(players[i].transform))
                 {
-                    ((NetworkController)main).localPlayer = players[i].transform;
+                    main.localPlayer = players[i].transform;
                 }
             }
         }
-        return (Transform)((NetworkController)main).localPlayer;
+        return main.localPlayer;
     }
 
 
@@ -106,7 +106,7 @@ public class NetworkController : MonoBehaviour
             for (int i = 0; i < players.Length; i++)
             {
                 if (IsLocalPlayer(players[i].transform))
-                    ((NetworkController)main).localPlayer = players[i].transform;
+                    main.localPlayer = players[i].transform;
             }
             // Returns 0 even when the search above just found the player; the cached transform is
             // used from the next call on.
@@ -143,7 +143,7 @@ public class NetworkController : MonoBehaviour
     public IEnumerator ReRegister(string gameType, string gameName, string parameters)
     {
         // StopRegister ends the loop at once; the flag is also checked after each wait.
-        while (((NetworkController)main).doRegistration)
+        while (main.doRegistration)
         {
             MasterServer.RegisterHost(gameType, gameName, parameters);
             print("Re-registering host at " + Time.time);
@@ -155,11 +155,10 @@ public class NetworkController : MonoBehaviour
 
     public void StartRegister(string gameType, string gameName, string parameters)
     {
-        var self = this;
         print("Starting MS re-register at " + Time.time);
-        if (doRegistration) self.StopRegister();
+        if (doRegistration) StopRegister();
         doRegistration = true;
-        registerLoop = StartCoroutine(self.ReRegister(gameType, gameName, parameters));
+        registerLoop = StartCoroutine(ReRegister(gameType, gameName, parameters));
     }
 
 
@@ -178,16 +177,16 @@ public class NetworkController : MonoBehaviour
     // Called by ChatWindow.cs when player chooses "Start Game" button (server only)
     public static void StartServer(string gameName, int maxPlayers, string passwd)
     {
-        ((NetworkController)main).doNetworking = true;
+        main.doNetworking = true;
         NetworkController.gameName = gameName; // keep for reference
-        ((NetworkController)main).maxPlayers = maxPlayers;
+        main.maxPlayers = maxPlayers;
         password = passwd;
         // NAT punch-through is used only when this machine has no public address.
         Network.useNat = !Network.HavePublicAddress();
         print("Server NAT: " + Network.useNat);
         Network.InitializeServer(maxPlayers, 38038);
         Network.incomingPassword = passwd;
-        ((NetworkController)main).StartRegister(gameType, gameName, EncodeGameParams());
+        main.StartRegister(gameType, gameName, EncodeGameParams());
 
         ((QuestAlert)GameObject.FindObjectOfType(typeof(QuestAlert))).ShowAlert(4);
 
@@ -201,7 +200,7 @@ public class NetworkController : MonoBehaviour
     public static void StartClientConnection(HostData data, string passwd)
     {
         password = passwd;
-        ((NetworkController)main).doNetworking = true;
+        main.doNetworking = true;
         hostData = data;
 
         ((QuestAlert)GameObject.FindObjectOfType(typeof(QuestAlert))).ShowAlert(4);
@@ -223,42 +222,41 @@ public class NetworkController : MonoBehaviour
     }
 
 
-    public void SetEntityStatus(DeadState ent, bool stat)
+    public void SetEntityStatus(DeadState entity, bool visible)
     {
-        if (ent.transform)
+        if (entity.transform)
         {
             // Only the first skinned mesh and the first Animation found in the children are
             // toggled.
-            SkinnedMeshRenderer meshRen = (SkinnedMeshRenderer)ent.GetComponentInChildren(typeof(SkinnedMeshRenderer));
-            if (meshRen) meshRen.enabled = stat;
-            Animation anim = (Animation)ent.GetComponentInChildren(typeof(Animation));
-            if (anim) anim.enabled = stat;
+            SkinnedMeshRenderer meshRen = (SkinnedMeshRenderer)entity.GetComponentInChildren(typeof(SkinnedMeshRenderer));
+            if (meshRen) meshRen.enabled = visible;
+            Animation anim = (Animation)entity.GetComponentInChildren(typeof(Animation));
+            if (anim) anim.enabled = visible;
         }
     }
 
 
     public void ManageEntities()
     {
-        var self = this;
 
-        Component[] dState = (Component[])FindObjectsOfType(typeof(DeadState));
+        Component[] deadStates = (Component[])FindObjectsOfType(typeof(DeadState));
 
-        foreach (Component dyno in dState)
+        foreach (Component entity in deadStates)
         {
             // skip local player and dying animals
-            if (dyno.transform != ((NetworkController)main).localPlayer && !((DeadState)dyno).IsDying())
+            if (entity.transform != main.localPlayer && !((DeadState)entity).IsDying())
             {
                 // Only rendering and animation are toggled; the GameObject stays active, so
                 // distant entities keep running their other scripts.
-                if (self.DistanceFromLocalPlayer(dyno.transform.position) > inactiveThreshold
-                && dyno.gameObject.active)
+                if (DistanceFromLocalPlayer(entity.transform.position) > inactiveThreshold
+                && entity.gameObject.active)
                 {
-                    self.SetEntityStatus((DeadState)dyno, false);
+                    SetEntityStatus((DeadState)entity, false);
                 }
-                else if (!(self.DistanceFromLocalPlayer(dyno.transform.position) > inactiveThreshold)
-                && dyno.gameObject.active)
+                else if (!(DistanceFromLocalPlayer(entity.transform.position) > inactiveThreshold)
+                && entity.gameObject.active)
                 {
-                    self.SetEntityStatus((DeadState)dyno, true);
+                    SetEntityStatus((DeadState)entity, true);
                 }
             }
         }
@@ -266,11 +264,11 @@ public class NetworkController : MonoBehaviour
 
 
     // Called by QuestAlert when popup alert closes
-    public void AlertDone(int ind)
+    public void AlertDone(int index)
     {
         // Only dialogs 5 (stalled or failed connection), 10 (banned) and 11 (server closed) end
         // the session and return to the menu.
-        if (ind != 5 && ind != 10 && ind != 11) return; // not a disconnect alert -- ignore
+        if (index != 5 && index != 10 && index != 11) return; // not a disconnect alert -- ignore
         // In offline-server mode the session is kept even after a disconnect alert.
         if (runServerOffline) return;
 
@@ -294,7 +292,7 @@ public class NetworkController : MonoBehaviour
             print("Connection stalled -- Local player not instantiated");
             ((QuestAlert)GameObject.FindObjectOfType(typeof(QuestAlert))).ShowDialog(5);
         }
-        else if ((bool)((WolfCamera)localPlayer.GetComponent(typeof(WolfCamera))).CameraAtStart())
+        else if (((WolfCamera)localPlayer.GetComponent(typeof(WolfCamera))).CameraAtStart())
         {
             print("Connection stalled -- Couldn't finish initialization");
             ((QuestAlert)GameObject.FindObjectOfType(typeof(QuestAlert))).ShowDialog(5);
@@ -312,8 +310,8 @@ public class NetworkController : MonoBehaviour
 
         // Keeps one controller across level loads: the first instance becomes main, and any later
         // copy loaded with a scene destroys itself.
-        if ((NetworkController)main == null) main = this; // first instantiation: make this the main object
-        else if ((NetworkController)main != this) { Destroy(gameObject); yield break; }    // remove freshest object
+        if (main == null) main = this; // first instantiation: make this the main object
+        else if (main != this) { Destroy(gameObject); yield break; }    // remove freshest object
 
         ((QuestAlert)GameObject.FindObjectOfType(typeof(QuestAlert))).RegisterListener(gameObject);
 
@@ -323,7 +321,7 @@ public class NetworkController : MonoBehaviour
 
         if (lvl == mainGameLevel && !startServer && doNetworking)    // primary game level, and we're client
         {
-            ((NetworkController)main).StopRegister();    // tell meta-server we've started
+            main.StopRegister();    // tell meta-server we've started
             // Chat stays hidden until the connection has produced the player's wolf.
             ChatWindow.chatActive = false; // hide until everything loaded
             MasterServer.UnregisterHost();
@@ -365,7 +363,7 @@ public class NetworkController : MonoBehaviour
         }
         else if (lvl == mainGameLevel && !doNetworking)   // primary game level, single player
         {
-            ((NetworkController)main).StopRegister();    // tell meta-server we've started
+            main.StopRegister();    // tell meta-server we've started
             MasterServer.UnregisterHost();
             mission.SetSinglePlayer();
             Application.runInBackground = false;
@@ -375,7 +373,7 @@ public class NetworkController : MonoBehaviour
         else if (lvl == 0)  // Start game menu was loaded
         {
             MasterServer.UnregisterHost();
-            ((NetworkController)main).StopRegister();
+            main.StopRegister();
             doNetworking = false;
             // The disconnect runs only while connections are open.
             if (Network.connections.Length > 0)
@@ -388,14 +386,14 @@ public class NetworkController : MonoBehaviour
     public static GameObject CreateWolfMate(Vector3 pos, Quaternion rot)
     {
         GameObject obj = null;
-        if (((NetworkController)main).doNetworking)
+        if (main.doNetworking)
         {
-            obj = (GameObject)Network.Instantiate(((NetworkController)main).wolfMate, pos, rot, 0);
+            obj = (GameObject)Network.Instantiate(main.wolfMate, pos, rot, 0);
         }
         else
         {
             // Only the non-networked mate is registered with the compass here.
-            obj = (GameObject)Instantiate(((NetworkController)main).wolfMate, pos, rot);
+            obj = (GameObject)Instantiate(main.wolfMate, pos, rot);
             ((CompassController)GameObject.FindObjectOfType(typeof(CompassController))).RegisterMate(obj.transform);
         }
         return obj;
@@ -405,8 +403,8 @@ public class NetworkController : MonoBehaviour
     // Create player's wolf for single player mode
     public GameObject CreateOfflineWolf()
     {
-        var temp = GameObject.Find("WolfPlayerSpawn").transform;
-        var wolfObj = (GameObject)Instantiate(wolfGhost, temp.position, temp.rotation);
+        var spawnPoint = GameObject.Find("WolfPlayerSpawn").transform;
+        var wolfObj = (GameObject)Instantiate(wolfGhost, spawnPoint.position, spawnPoint.rotation);
 
         // update compass manager so it tracks player
         CompassController.main.SetTrackByObject(wolfObj);
@@ -421,10 +419,10 @@ public class NetworkController : MonoBehaviour
     // Create local player's wolf; return a ref to it
     public GameObject CreateNetworkWolf()
     {
-        var temp = GameObject.Find("WolfPlayerSpawn").transform;
+        var spawnPoint = GameObject.Find("WolfPlayerSpawn").transform;
         // Network.Instantiate in group 0 is buffered, so players who join later also receive this
         // wolf.
-        var wolfObj = (GameObject)Network.Instantiate(wolfGhost, temp.position, temp.rotation, 0);
+        var wolfObj = (GameObject)Network.Instantiate(wolfGhost, spawnPoint.position, spawnPoint.rotation, 0);
 
         // update compass manager so it tracks player
         CompassController.main.SetTrackByObject(wolfObj);
@@ -433,7 +431,7 @@ public class NetworkController : MonoBehaviour
         ((WolfMeters)GameObject.FindObjectOfType(typeof(WolfMeters))).SetPlayerWolf(wolfObj);
         ((QuestAlert)GameObject.FindObjectOfType(typeof(QuestAlert))).ShowDialog(3);
 
-        ((NetworkController)main).localPlayer = wolfObj.transform;
+        main.localPlayer = wolfObj.transform;
         return wolfObj; // return local player's wolf
     }
 
@@ -457,7 +455,6 @@ public class NetworkController : MonoBehaviour
 
     public void OnGUI()
     {
-        var self = this;
 
         if (getServerIP)
         {
@@ -466,7 +463,7 @@ public class NetworkController : MonoBehaviour
             if (GUILayout.Button("Connect"))
             {
                 getServerIP = false;
-                self.ClientConnect();
+                ClientConnect();
             }
             GUILayout.EndHorizontal();
         }
@@ -486,7 +483,7 @@ public class NetworkController : MonoBehaviour
         }
 
         doNetworking = false;
-        if ((NetworkController)main == null) main = this;
+        if (main == null) main = this;
         else Destroy(gameObject);
 
         mission = (MissionFSM)FindObjectOfType(typeof(MissionFSM));    // reference to level mission
@@ -495,14 +492,13 @@ public class NetworkController : MonoBehaviour
 
     public void Update()
     {
-        var self = this;
         if (Application.isEditor)
         {
             // jump ahead to starting the server
             if (Input.GetKeyDown("f10"))
             {
                 print("Start network server");
-                self.StartServer();
+                StartServer();
             }
 
             // log into network server
@@ -520,16 +516,16 @@ public class NetworkController : MonoBehaviour
                 WolfWalker.singleton.mate = CreateWolfMate(WolfWalker.singleton.transform.position
                     + WolfWalker.singleton.transform.TransformDirection(Vector3.forward) * 5, WolfWalker.singleton.transform.rotation);
 
-                var s = (Physiology)WolfWalker.singleton.mate.GetComponent(typeof(Physiology));
-                var pp = (Physiology)WolfWalker.singleton.GetComponent(typeof(Physiology));
+                var matePhysiology = (Physiology)WolfWalker.singleton.mate.GetComponent(typeof(Physiology));
+                var playerPhysiology = (Physiology)WolfWalker.singleton.GetComponent(typeof(Physiology));
 
                 // The test mate always gets the sex opposite to the player's.
-                s.sex = (pp.sex == Sex.Male) ? Sex.Female : Sex.Male;    // opposite of player sex
-                s.creatureName = "Test mate";
+                matePhysiology.sex = (playerPhysiology.sex == Sex.Male) ? Sex.Female : Sex.Male;    // opposite of player sex
+                matePhysiology.creatureName = "Test mate";
 
-                WolfPelts wp = (WolfPelts)s.GetComponentInChildren(typeof(WolfPelts));
-                wp.SetPeltColor(Color.black, s.transform);
-                wp.SetPeltTexture(2, s.transform);
+                WolfPelts matePelts = (WolfPelts)matePhysiology.GetComponentInChildren(typeof(WolfPelts));
+                matePelts.SetPeltColor(Color.black, matePhysiology.transform);
+                matePelts.SetPeltTexture(2, matePhysiology.transform);
             }
         }
     }
@@ -537,9 +533,8 @@ public class NetworkController : MonoBehaviour
 
     public IEnumerator PostStats(bool isServer)
     {
-        var self = this;
-        var stats = new WWW(self.statsURL + "?gdev=" + WWW.EscapeURL(SystemInfo.graphicsDeviceName) + "&gver=" + WWW.EscapeURL(SystemInfo.graphicsDeviceVersion)
-                        + "&s=" + isServer + "&p=" + privateFlag + "&n=" + (((NetworkController)main).maxPlayers + 1));
+        var stats = new WWW(statsURL + "?gdev=" + WWW.EscapeURL(SystemInfo.graphicsDeviceName) + "&gver=" + WWW.EscapeURL(SystemInfo.graphicsDeviceVersion)
+                        + "&s=" + isServer + "&p=" + privateFlag + "&n=" + (main.maxPlayers + 1));
         yield return stats;
     }
 
@@ -554,7 +549,6 @@ public class NetworkController : MonoBehaviour
     // RPC called when following Network.InitializeServer()
     public void OnServerInitialized()
     {
-        var self = this;
 
         Debug.Log("Initializing server...");
 
@@ -567,19 +561,18 @@ public class NetworkController : MonoBehaviour
         else    // username not sent
             networkView.RPC("OnServerInfo", RPCMode.OthersBuffered, localWolfName, String.Empty);
 
-        StartCoroutine(self.PostStats(true));
+        StartCoroutine(PostStats(true));
     }
 
 
     // Called on server when remote player has disconnected
     public IEnumerator OnPlayerDisconnected(NetworkPlayer player)
     {
-        var self = this;
         // Names are keyed by IP address, so two players sharing one address share one entry; a
         // player who never registered shows as "No name".
-        string player_name = (string)self.playerNames[player.ipAddress];
-        if (player_name == null) player_name = "No name";
-        chat.println("Remote player " + player_name + " disconnected");
+        string playerName = (string)playerNames[player.ipAddress];
+        if (playerName == null) playerName = "No name";
+        chat.println("Remote player " + playerName + " disconnected");
 
         Debug.Log("Clean up after player " + player);
         // Destroying the player's objects and removing their RPCs keeps the buffered
@@ -588,7 +581,7 @@ public class NetworkController : MonoBehaviour
         Network.RemoveRPCs(player);
         // Waits one frame after the cleanup before telling the remaining clients.
         yield return 0;
-        networkView.RPC("PlayerDisconnectMessage", RPCMode.Others, player_name);
+        networkView.RPC("PlayerDisconnectMessage", RPCMode.Others, playerName);
     }
 
 
@@ -613,10 +606,9 @@ public class NetworkController : MonoBehaviour
     // Called from Network.Connect with server IP
     public void OnConnectedToServer()
     {
-        var self = this;
         // Clears the last error so that a ban from an earlier attempt no longer suppresses the
         // failure dialog.
-        lastError = 0;    // "None" error
+        lastError = NetworkConnectionError.NoError;
         Debug.Log("Connected to server, loaded level: " + Application.loadedLevel);
 
         // The editor's typed address stands for the game's name when no listed game was chosen.
@@ -624,7 +616,7 @@ public class NetworkController : MonoBehaviour
         ChatWindow.main.SetGameName(joined);
         chat.println("Connected to server: " + joined);
 
-        GameObject wolf = self.CreateNetworkWolf();
+        GameObject wolf = CreateNetworkWolf();
         wolf.name = "WolfPlayer (Client)";
         Lexicon.AddEntry(localWolfName);
 
@@ -634,7 +626,7 @@ public class NetworkController : MonoBehaviour
             networkView.RPC("OnRegisterClientData", RPCMode.AllBuffered, Network.player, localWolfName, String.Empty);
 
         InvokeRepeating("ManageEntities", entityManagementInterval, entityManagementInterval);
-        StartCoroutine(self.PostStats(false));
+        StartCoroutine(PostStats(false));
     }
 
 
@@ -668,28 +660,28 @@ public class NetworkController : MonoBehaviour
 
     // Called when server tells this client that a remote player has disconnected
     [RPC]
-    public void PlayerDisconnectMessage(string nm)
+    public void PlayerDisconnectMessage(string wolfName)
     {
-        chat.println("Player " + nm + " disconnected");
+        chat.println("Player " + wolfName + " disconnected");
     }
 
 
     // Called from client to server when opening a connection to server
     [RPC]
-    public void OnRegisterClientData(NetworkPlayer player, string nm, string username)
+    public void OnRegisterClientData(NetworkPlayer player, string wolfName, string username)
     {
         if (privateFlag)
         {   // no username
-            chat.println("Player " + nm + " joined");
+            chat.println("Player " + wolfName + " joined");
         }
         else
         {
-            chat.println("Player with wolf name " + nm + " and community username " + username + " joined");
+            chat.println("Player with wolf name " + wolfName + " and community username " + username + " joined");
             Lexicon.AddEntry(username);
         }
         // Stored for the disconnect message on the server, keyed by the sender's IP address.
-        playerNames[player.ipAddress] = nm;
-        Lexicon.AddEntry(nm);
+        playerNames[player.ipAddress] = wolfName;
+        Lexicon.AddEntry(wolfName);
     }
     #endregion
 }

@@ -92,10 +92,9 @@ public class StartMultiplayerWindow : UnityEngine.MonoBehaviour
         {
             UnityEngine.GUI.skin = this.guiSkin;
             this.windowRect = UnityEngine.GUI.Window(8, this.windowRect, new UnityEngine.GUI.WindowFunction(this.WindowFunction), this.windowName);
-            // Both calls use 8, the id given to GUI.Window above. Focus and front order are
-            // reapplied each frame so the dialog stays on top.
-            UnityEngine.GUI.FocusWindow(Convert.ToInt32("8"));
-            UnityEngine.GUI.BringWindowToFront(Convert.ToInt32("8"));
+            // Focus and front order are reapplied each frame so the dialog stays on top.
+            UnityEngine.GUI.FocusWindow(8);
+            UnityEngine.GUI.BringWindowToFront(8);
             WindowManager.otherIsOpen = true;
         }
         else

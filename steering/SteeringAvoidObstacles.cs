@@ -49,8 +49,8 @@ public class SteeringAvoidObstacles : SteeringBase {
 		// Debug overlay shows only for objects whose name starts with "Wolf", and only in the
 		// editor.
 		if(name.StartsWith("Wolf") && Application.isEditor) {
-			Rect nullRect = new Rect(0,0,100,256);
-			GUI.Label(nullRect,debugText);
+			Rect labelRect = new Rect(0,0,100,256);
+			GUI.Label(labelRect,debugText);
 		}
 	}
 
@@ -60,15 +60,15 @@ public class SteeringAvoidObstacles : SteeringBase {
 	/// </summary>
 	private bool CachePointClear(Vector3 p, Vector2 n) {
 		for(int i=0;i < wallCache.Count;i++) {
-			Vector3 vToAdd = p - (Vector3)wallCache[i];
-			if(vToAdd.magnitude < wallCacheSpacing)
+			Vector3 offset = p - (Vector3)wallCache[i];
+			if(offset.magnitude < wallCacheSpacing)
 				return false;
 		}
 		
-		ArrayList al = navMesh[(int)n.x,(int)n.y].trees;
-		if(al != null) {
-			for(int i=0;i < al.Count;i++)
-				if((p - (Vector3)al[i]).magnitude < wallCacheSpacing) return false;
+		ArrayList cellPoints = navMesh[(int)n.x,(int)n.y].trees;
+		if(cellPoints != null) {
+			for(int i=0;i < cellPoints.Count;i++)
+				if((p - (Vector3)cellPoints[i]).magnitude < wallCacheSpacing) return false;
 		}
 		return true;
 	}
@@ -135,13 +135,12 @@ public class SteeringAvoidObstacles : SteeringBase {
 	/// gives 1000/20, which is cell 50.
 	/// </summary>
 	private Vector2 NavCoordFromTerrainPosition(Vector3 tpos) {
-		Vector2 ret = new Vector2((int)(tpos.x*tdata.size.x/meshDivisions),(int)(tpos.z*tdata.size.z/meshDivisions));
+		Vector2 ret = new Vector2((int)(tpos.x*tdata.size.x/cellSize),(int)(tpos.z*tdata.size.z/cellSize));
 		return ret;
 	}
 	private Vector2 NavCoordFromWorldPosition(Vector3 wpos) {
-		// Takes the terrain to sit at the world origin; one cell spans meshDivisions (20) world
-		// units.
-		Vector2 ret = new Vector2((int)(wpos.x/meshDivisions),(int)(wpos.z/meshDivisions));
+		// Takes the terrain to sit at the world origin; one cell spans cellSize (20) world units.
+		Vector2 ret = new Vector2((int)(wpos.x/cellSize),(int)(wpos.z/cellSize));
 		return ret;
 	}
 	
@@ -151,9 +150,9 @@ public class SteeringAvoidObstacles : SteeringBase {
 	}
 	
 	/// <summary>
-	/// Cell edge length in world units, not a count of divisions.
+	/// Cell edge length in world units.
 	/// </summary>
-	private int meshDivisions = 20;
+	private int cellSize = 20;
 	
 	/*
 	Global Start
@@ -167,7 +166,7 @@ public class SteeringAvoidObstacles : SteeringBase {
 
 			// One extra row and column let a position on the far edge still have a cell: size 2000
 			// gives 101 x 101.
-			navMesh = new navCell[(int)(tdata.size.x/meshDivisions+1),(int)(tdata.size.z/meshDivisions+1)];
+			navMesh = new navCell[(int)(tdata.size.x/cellSize+1),(int)(tdata.size.z/cellSize+1)];
 				
 			// Get any legacy navigable obstacles placed as gameobjects in the scene
 			GameObject[] sceneObstacles = GameObject.FindGameObjectsWithTag("Obstacle");
@@ -213,12 +212,12 @@ public class SteeringAvoidObstacles : SteeringBase {
 
 	private Rect NavBoundsFromWorldPosition(Vector3 wpos) {
 		Vector2 nCoord = NavCoordFromWorldPosition(wpos);
-		Rect ret = new Rect(nCoord.x*meshDivisions,nCoord.y*meshDivisions,meshDivisions,meshDivisions);
+		Rect ret = new Rect(nCoord.x*cellSize,nCoord.y*cellSize,cellSize,cellSize);
 		return ret;
 	}
 	
 	private Rect NavBoundsFromNavPosition(Vector2 npos) {
-		Rect ret = new Rect(npos.x*meshDivisions,npos.y*meshDivisions,meshDivisions,meshDivisions);
+		Rect ret = new Rect(npos.x*cellSize,npos.y*cellSize,cellSize,cellSize);
 		return ret;
 	}
 
@@ -272,31 +271,31 @@ public class SteeringAvoidObstacles : SteeringBase {
 	
 	/// <summary>
 	/// Reference counting: a cell's colliders are made when its count reaches 1 and destroyed when
-	/// it drops to 0. When act and de are the same cell, the two steps cancel unless this agent is
-	/// the only user, in which case colliders are rebuilt with any new points.
+	/// it drops to 0. When enterCoord and leaveCoord are the same cell, the two steps cancel unless
+	/// this agent is the only user, in which case colliders are rebuilt with any new points.
 	/// </summary>
-	private static void UpdateColliders(Vector2 act, Vector2 de) {
+	private static void UpdateColliders(Vector2 enterCoord, Vector2 leaveCoord) {
 		// Destroy last cell, in this case our actual position becomes dead
-		ArrayList removeList = InGrid(de) ? navMesh[(int)de.x,(int)de.y].colliders : null;
-		ArrayList addList = InGrid(act) ? navMesh[(int)act.x,(int)act.y].trees : null;
+		ArrayList removeList = InGrid(leaveCoord) ? navMesh[(int)leaveCoord.x,(int)leaveCoord.y].colliders : null;
+		ArrayList addList = InGrid(enterCoord) ? navMesh[(int)enterCoord.x,(int)enterCoord.y].trees : null;
 		if(removeList != null) {
-			navMesh[(int)de.x,(int)de.y].useCount--;
+			navMesh[(int)leaveCoord.x,(int)leaveCoord.y].useCount--;
 			// Clamps so a cell released more often than entered can't go negative.
-			if(navMesh[(int)de.x,(int)de.y].useCount < 0) 
-				navMesh[(int)de.x,(int)de.y].useCount = 0;
+			if(navMesh[(int)leaveCoord.x,(int)leaveCoord.y].useCount < 0) 
+				navMesh[(int)leaveCoord.x,(int)leaveCoord.y].useCount = 0;
 				
-			if(navMesh[(int)de.x,(int)de.y].useCount == 0) {
+			if(navMesh[(int)leaveCoord.x,(int)leaveCoord.y].useCount == 0) {
 				for(int i=0;i < removeList.Count;i++) {
 					if(removeList[i] != null)
 						GameObject.Destroy((GameObject)removeList[i]);
 				}
-				navMesh[(int)de.x,(int)de.y].colliders = null;
+				navMesh[(int)leaveCoord.x,(int)leaveCoord.y].colliders = null;
 			}
 		}
 		
 		if(addList != null) {
-			navMesh[(int)act.x,(int)act.y].useCount++;
-			if(navMesh[(int)act.x,(int)act.y].useCount == 1) {
+			navMesh[(int)enterCoord.x,(int)enterCoord.y].useCount++;
+			if(navMesh[(int)enterCoord.x,(int)enterCoord.y].useCount == 1) {
 				for(int i=0;i < addList.Count;i++) {
 					GameObject newCollider = new GameObject();
 					newCollider.AddComponent("CapsuleCollider");
@@ -309,10 +308,10 @@ public class SteeringAvoidObstacles : SteeringBase {
 					// 8 above the stored point.
 					newCollider.transform.position = new Vector3(newCollider.transform.position.x,newCollider.transform.position.y+3f,newCollider.transform.position.z); // offset 
 					
-					if(navMesh[(int)act.x,(int)act.y].colliders == null)
-						navMesh[(int)act.x,(int)act.y].colliders = new ArrayList();
+					if(navMesh[(int)enterCoord.x,(int)enterCoord.y].colliders == null)
+						navMesh[(int)enterCoord.x,(int)enterCoord.y].colliders = new ArrayList();
 						
-					navMesh[(int)act.x,(int)act.y].colliders.Add(newCollider);
+					navMesh[(int)enterCoord.x,(int)enterCoord.y].colliders.Add(newCollider);
 				}
 			}
 		}
@@ -320,17 +319,17 @@ public class SteeringAvoidObstacles : SteeringBase {
 	
 	// Starts outside the grid, so an agent's first update releases no cell.
 	private Vector2 lastNavCoord = new Vector2(-1,-1);
-	private float nextUpdateTime = 0f;
-	private float updateFrequency = 0.1f;
+	private float timeUntilUpdate = 0f;
+	private float updateInterval = 0.1f;
 	private Vector3 lastForce = Vector3.zero;
 	
 	/*
 	Agent Loop - Per Behavior CalculateForce
 	*/
 	public override Vector3 CalculateForce() {
-		// Recomputes at most every updateFrequency (0.1 s); between runs the last force is
+		// Recomputes at most every updateInterval (0.1 s); between runs the last force is
 		// returned.
-		if((nextUpdateTime -= Time.deltaTime) > 0) return lastForce;
+		if((timeUntilUpdate -= Time.deltaTime) > 0) return lastForce;
 		Vector3 returnVector = Vector3.zero;
 				
 		Vector2 navCoord = NavCoordFromWorldPosition(transform.position);
@@ -382,13 +381,13 @@ public class SteeringAvoidObstacles : SteeringBase {
 			Debug.DrawLine(new Vector3(myNavBounds.x+myNavBounds.width,curheight,myNavBounds.y+myNavBounds.height), new Vector3(myNavBounds.x,curheight,myNavBounds.y + myNavBounds.height));
 			Debug.DrawLine(new Vector3(myNavBounds.x,curheight,myNavBounds.y+myNavBounds.height), new Vector3(myNavBounds.x,curheight,myNavBounds.y));
 			
-			debugText = "Mx: "+(int)navCoord.x+", My: "+(int)navCoord.y+"  Trees in cell: "+treeCount+", divisions: "+meshDivisions+" closest: "+(int)distToObstacle;
+			debugText = "Mx: "+(int)navCoord.x+", My: "+(int)navCoord.y+"  Trees in cell: "+treeCount+", divisions: "+cellSize+" closest: "+(int)distToObstacle;
 		
 			if(currentObstacleToAvoid != Vector3.zero && distToObstacle < forwardSensorRange)
 				Debug.DrawLine(transform.position,currentObstacleToAvoid,Color.red);
 		}
 		
-		nextUpdateTime = updateFrequency;
+		timeUntilUpdate = updateInterval;
 		lastForce = returnVector;
 		// Saved after the comparison so the next cell change releases this cell.
 		lastNavCoord = navCoord;

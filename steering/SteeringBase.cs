@@ -26,9 +26,9 @@ public abstract class SteeringBase : MonoBehaviour, System.IComparable {
 	/// Throws InvalidCastException if x is not a SteeringBase.
 	/// </summary>
 	public int CompareTo(System.Object x) {
-		SteeringBase sto = (SteeringBase)x;
-		if(priority > sto.priority) return 1;
-		if(priority < sto.priority) return -1;
+		SteeringBase other = (SteeringBase)x;
+		if(priority > other.priority) return 1;
+		if(priority < other.priority) return -1;
 		return 0;
 	}
 	

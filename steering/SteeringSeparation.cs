@@ -35,7 +35,7 @@ public class SteeringSeparation : SteeringBase, IFlockMember {
 		for(int i=0;i < visibleFriends.Count;i++) {
 			BoidBase visibleFriend = (BoidBase)visibleFriends[i];
 			if(visibleFriend != null && visibleFriend != this) {
-				Vector3 fromFriend = transform.position - ((BoidBase)visibleFriend).transform.position;
+				Vector3 fromFriend = transform.position - visibleFriend.transform.position;
 				// Each friend pushes away with strength 1/distance: a friend 2 units off adds 0.5,
 				// one 0.5 units off adds 2.
 				returnVector = returnVector + (fromFriend.normalized/fromFriend.magnitude);
