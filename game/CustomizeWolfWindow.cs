@@ -152,8 +152,8 @@ public class CustomizeWolfWindow : MonoBehaviour
     public void Start()
     {
         Time.timeScale = 1f;
-        multiplayer = (MultiplayerWindow)((GameObject)GameObject.Find("Logo")).GetComponent(typeof(MultiplayerWindow));
-        splash = (Splash)((GameObject)GameObject.Find("Logo")).GetComponent("Splash");
+        multiplayer = (MultiplayerWindow)GameObject.Find("Logo").GetComponent(typeof(MultiplayerWindow));
+        splash = (Splash)GameObject.Find("Logo").GetComponent("Splash");
         pelts = (WolfPelts)transform.GetComponentInChildren(typeof(WolfPelts));
         // The window is shrunk to fit the screen height minus both margins. For example, a 600 px
         // screen gives 540, which replaces 700.
@@ -225,8 +225,8 @@ public class CustomizeWolfWindow : MonoBehaviour
         // Reset so the check at the end reflects only this window's controls.
         GUI.changed = false;
         GUILayout.Space(30f);
-        GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-        GUILayout.Label("Wolf Name:", new GUILayoutOption[0]);
+        GUILayout.BeginHorizontal();
+        GUILayout.Label("Wolf Name:");
         GUILayout.Space(10f);
         GUI.SetNextControlName("NameText");
         // Names are limited to 8 characters.
@@ -242,13 +242,13 @@ public class CustomizeWolfWindow : MonoBehaviour
         GUILayout.FlexibleSpace();
         GUILayout.EndHorizontal();
         GUILayout.Space(15f);
-        GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+        GUILayout.BeginHorizontal();
         // The pelt toolbar returns a thumbnail index. Height is the usable width divided by the
         // thumb count, so each cell is square. For example, (500 - 2 × 10) / 4 = 120. There must
         // be at least one thumbnail, or the integer division fails.
-        newPelt = GUILayout.Toolbar(selectedPelt, (Texture[])pelts.GetThumbs(), "pelt_icon", (GUILayoutOption[])new GUILayoutOption[2]
+        newPelt = GUILayout.Toolbar(selectedPelt, pelts.GetThumbs(), "pelt_icon", new GUILayoutOption[2]
         {
-            GUILayout.Height((float)((windowWidth - 2 * guiSkin.window.padding.left) / ((System.Array)pelts.GetThumbs()).Length)),
+            GUILayout.Height((float)((windowWidth - 2 * guiSkin.window.padding.left) / pelts.GetThumbs().Length)),
             GUILayout.Width((float)(windowWidth - 2 * guiSkin.window.padding.left))
         });
         GUILayout.EndHorizontal();
@@ -259,12 +259,12 @@ public class CustomizeWolfWindow : MonoBehaviour
             GUILayout.MaxHeight(60f),
             GUILayout.MinHeight(25f)
         });
-        newGray = GUILayout.HorizontalSlider(selectedGray, 1f, 99f, "grayramp_horizontalslider", "ramp_horizontalsliderthumb", new GUILayoutOption[0]);
+        newGray = GUILayout.HorizontalSlider(selectedGray, 1f, 99f, "grayramp_horizontalslider", "ramp_horizontalsliderthumb");
         GUILayout.Space((float)buttonVSpace);
-        newTint = GUILayout.HorizontalSlider(selectedTint, 1f, 99f, "tintramp_horizontalslider", "ramp_horizontalsliderthumb", new GUILayoutOption[0]);
+        newTint = GUILayout.HorizontalSlider(selectedTint, 1f, 99f, "tintramp_horizontalslider", "ramp_horizontalsliderthumb");
         GUILayout.EndHorizontal();
         GUILayout.FlexibleSpace();
-        GUILayout.Label("Stat Bonus", "centered_label", new GUILayoutOption[0]);
+        GUILayout.Label("Stat Bonus", "centered_label");
         GUILayout.BeginHorizontal(new GUILayoutOption[3]
         {
             GUILayout.ExpandHeight(true),
@@ -272,54 +272,54 @@ public class CustomizeWolfWindow : MonoBehaviour
             GUILayout.MinHeight(50f)
         });
         GUILayout.FlexibleSpace();
-        GUILayout.BeginVertical(new GUILayoutOption[0]);
+        GUILayout.BeginVertical();
         // The top value is 1 and the bottom is 0, so dragging up raises the stat.
-        newStrength = GUILayout.VerticalSlider(selectedStrength, 1f, 0f, new GUILayoutOption[0]);
+        newStrength = GUILayout.VerticalSlider(selectedStrength, 1f, 0f);
         // The label shows the offset from the 0.5 baseline, from -0.5 to +0.5.
-        GUILayout.Label("Strength\n" + string.Format("{0:0.0}", selectedStrength - 0.5f), "centered_label", new GUILayoutOption[0]);
+        GUILayout.Label("Strength\n" + string.Format("{0:0.0}", selectedStrength - 0.5f), "centered_label");
         GUILayout.EndVertical();
         GUILayout.FlexibleSpace();
-        GUILayout.BeginVertical(new GUILayoutOption[0]);
-        newStamina = GUILayout.VerticalSlider(selectedStamina, 1f, 0f, new GUILayoutOption[0]);
-        GUILayout.Label("Stamina\n" + string.Format("{0:0.0}", selectedStamina - 0.5f), "centered_label", new GUILayoutOption[0]);
+        GUILayout.BeginVertical();
+        newStamina = GUILayout.VerticalSlider(selectedStamina, 1f, 0f);
+        GUILayout.Label("Stamina\n" + string.Format("{0:0.0}", selectedStamina - 0.5f), "centered_label");
         GUILayout.EndVertical();
         GUILayout.FlexibleSpace();
-        GUILayout.BeginVertical(new GUILayoutOption[0]);
-        newSpeed = GUILayout.VerticalSlider(selectedSpeed, 1f, 0f, new GUILayoutOption[0]);
-        GUILayout.Label("Speed\n" + string.Format("{0:0.0}", selectedSpeed - 0.5f), "centered_label", new GUILayoutOption[0]);
+        GUILayout.BeginVertical();
+        newSpeed = GUILayout.VerticalSlider(selectedSpeed, 1f, 0f);
+        GUILayout.Label("Speed\n" + string.Format("{0:0.0}", selectedSpeed - 0.5f), "centered_label");
         GUILayout.EndVertical();
         GUILayout.FlexibleSpace();
         GUILayout.EndHorizontal();
         GUILayout.Space((float)buttonVSpace);
-        GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+        GUILayout.BeginHorizontal();
         GUILayout.FlexibleSpace();
-        if (GUILayout.Button("Reset Bonus", new GUILayoutOption[0]))
+        if (GUILayout.Button("Reset Bonus"))
         {
             selectedStrength = 0.5f;
             selectedStamina = 0.5f;
             selectedSpeed = 0.5f;
         }
         GUILayout.FlexibleSpace();
-        newSex = GUILayout.Toolbar(selectedSex, sexStrings, (GUILayoutOption[])new GUILayoutOption[1]
+        newSex = GUILayout.Toolbar(selectedSex, sexStrings, new GUILayoutOption[1]
         {
             GUILayout.Width(160f)
         });
         GUILayout.FlexibleSpace();
         GUILayout.EndHorizontal();
         GUILayout.Space((float)buttonVSpace);
-        GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+        GUILayout.BeginHorizontal();
         GUILayout.FlexibleSpace();
         // Escape is accepted on KeyUp. Use() consumes the event so no other control reacts to it.
-        if (GUILayout.Button("Go Back", new GUILayoutOption[0]) || (Event.current.keyCode == KeyCode.Escape && Event.current.type == EventType.KeyUp))
+        if (GUILayout.Button("Go Back") || (Event.current.keyCode == KeyCode.Escape && Event.current.type == EventType.KeyUp))
         {
             Event.current.Use();
             ToggleGUI();
-            splash.ToggleGUI((object)true);
+            splash.ToggleGUI(true);
         }
         GUILayout.FlexibleSpace();
         // After any change, the button reads "Save Wolf & Play Game" or "Save Wolf & Join Game".
         btnText = ((!isMultiplayer) ? (saveString + "Play Game") : (saveString + "Join Game"));
-        if (GUILayout.Button(btnText, new GUILayoutOption[0]) || (Event.current.keyCode == KeyCode.Return && Event.current.type == EventType.KeyUp))
+        if (GUILayout.Button(btnText) || (Event.current.keyCode == KeyCode.Return && Event.current.type == EventType.KeyUp))
         {
             Event.current.Use();
             // Values from this frame are committed before saving.
@@ -348,7 +348,7 @@ public class CustomizeWolfWindow : MonoBehaviour
                         4
                     }, typeof(MonoBehaviour));
                     // This loads the scene at build index 1.
-                    Application.LoadLevel(1);
+                    Application.LoadLevel(NetworkController.mainGameLevel);
                 }
             }
             else
@@ -415,7 +415,7 @@ public class CustomizeWolfWindow : MonoBehaviour
         newScale = (clampedStrength - 0.5f) * 0.2f + 1f - sexScale;
         transform.localScale = new Vector3(newScale, newScale, newScale);
         // This is the budget left for stamina plus speed. For example, strength 0.8 leaves 0.7.
-        float num = totalBonus - clampedStrength;
+        float staminaSpeedBudget = totalBonus - clampedStrength;
         // The block also runs when the sex switches to female, so strength gets clamped to 0.9.
         if (selectedStrength != newStrength || (sexChanged && selectedSex != 0))
         {
@@ -424,26 +424,26 @@ public class CustomizeWolfWindow : MonoBehaviour
             // other stat is strictly between 0 and 1, and the whole amount otherwise. For example,
             // moving strength from 0.5 to 0.7 brings speed and stamina to 0.4 each, and 0.4 + 0.4
             // = 1.5 - 0.7.
-            float num2 = newStrength - selectedStrength;
+            float strengthDelta = newStrength - selectedStrength;
             if (newStamina < 1f && newStamina > 0f)
             {
-                newSpeed -= num2 / 2f;
+                newSpeed -= strengthDelta / 2f;
             }
             else
             {
-                newSpeed -= num2;
+                newSpeed -= strengthDelta;
             }
             if (newSpeed < 1f && newSpeed > 0f)
             {
-                newStamina -= num2 / 2f;
+                newStamina -= strengthDelta / 2f;
             }
             else
             {
-                newStamina -= num2;
+                newStamina -= strengthDelta;
             }
             // Stamina and speed are committed only within budget. Otherwise they keep their old
             // values while strength still changes.
-            if (!(newSpeed + newStamina > num))
+            if (!(newSpeed + newStamina > staminaSpeedBudget))
             {
                 selectedStamina = newStamina;
                 selectedSpeed = newSpeed;
@@ -456,33 +456,33 @@ public class CustomizeWolfWindow : MonoBehaviour
         {
             if (newSpeed >= 1f)
             {
-                selectedStamina = Mathf.Clamp(newStamina, num - 1f, 1f);
+                selectedStamina = Mathf.Clamp(newStamina, staminaSpeedBudget - 1f, 1f);
             }
             else if (newSpeed <= 0f)
             {
-                selectedStamina = Mathf.Clamp(newStamina, 0f, num);
+                selectedStamina = Mathf.Clamp(newStamina, 0f, staminaSpeedBudget);
             }
             else
             {
                 selectedStamina = newStamina;
             }
-            selectedSpeed = num - selectedStamina;
+            selectedSpeed = staminaSpeedBudget - selectedStamina;
         }
         else if (selectedSpeed != newSpeed)
         {
             if (newStamina >= 1f)
             {
-                selectedSpeed = Mathf.Clamp(newSpeed, num - 1f, 1f);
+                selectedSpeed = Mathf.Clamp(newSpeed, staminaSpeedBudget - 1f, 1f);
             }
             else if (newStamina <= 0f)
             {
-                selectedSpeed = Mathf.Clamp(newSpeed, 0f, num);
+                selectedSpeed = Mathf.Clamp(newSpeed, 0f, staminaSpeedBudget);
             }
             else
             {
                 selectedSpeed = newSpeed;
             }
-            selectedStamina = num - selectedSpeed;
+            selectedStamina = staminaSpeedBudget - selectedSpeed;
         }
         // Final clamp so both stay within the sliders' 0 to 1 range.
         selectedSpeed = Mathf.Clamp(selectedSpeed, 0f, 1f);

@@ -276,61 +276,56 @@ public class JoinMultiplayerWindow : MonoBehaviour
         	// usable as an index into hosts when Join reads hosts[selectedGame].
         	for (var i=0; i< hosts.Length; i++) 
         	{
-        		HostData ent	= hosts[i];
+        		HostData host	= hosts[i];
         		// Full games are skipped, so a game at 4/4 is never listed.
-        		if (ent.connectedPlayers < ent.playerLimit) // Only include games with empty slots
+        		if (host.connectedPlayers < host.playerLimit) // Only include games with empty slots
         		{
         			// Results of the name check are cached per game name. They are rebuilt only
         			// after Refresh sets filtered to null. A name that fails the check is shown as
         			// "FILTERED".
-        			if (!filtered.ContainsKey(ent.gameName))
-        				filtered[ent.gameName]	= ((!Lexicon.ValidGameName(ent.gameName))) ? "FILTERED" : ent.gameName;
+        			if (!filtered.ContainsKey(host.gameName))
+        				filtered[host.gameName]	= ((!Lexicon.ValidGameName(host.gameName))) ? "FILTERED" : host.gameName;
 		        	// A private menu (privateFlag true) shows only password-protected games, and
 		        	// an open menu shows only unprotected ones.
-		        	if (privateFlag == ent.passwordProtected)					// Only include games compatible with this multiplayer menu choice.
+		        	if (privateFlag == host.passwordProtected)					// Only include games compatible with this multiplayer menu choice.
 		        	{
-				        object roleSelected		= null;
-			        	if (roleIndexForHost.ContainsKey(ent.ip)) 
-			         	roleSelected	= roleIndexForHost[ent.ip];
-
 		        		GUILayout.BeginHorizontal();
-		        		var txt = "small_text";
+		        		var labelStyle = "small_text";
 		        		if (selectedGame==i)
 			        	{
-			        		txt	= "small_text_hilite";
-			       			if (GUILayout.Button ((string)filtered[ent.gameName], "button_selected", GUILayout.Width(buttonWidth))) 
+			        		labelStyle	= "small_text_hilite";
+			       			if (GUILayout.Button ((string)filtered[host.gameName], "button_selected", GUILayout.Width(buttonWidth))) 
 			        		{
 			         		}
 			        	}
 			        	else
 			        	{
-			       			if (GUILayout.Button ((string)filtered[ent.gameName], GUILayout.Width(buttonWidth))) 
+			       			if (GUILayout.Button ((string)filtered[host.gameName], GUILayout.Width(buttonWidth))) 
 			        			selectedGame=i;
 			        	}
 		        		GUILayout.Space(20);
-		        		GUILayout.Label(ent.connectedPlayers + "/" + ent.playerLimit, txt, GUILayout.Width(playerCountWidth));
+		        		GUILayout.Label(host.connectedPlayers + "/" + host.playerLimit, labelStyle, GUILayout.Width(playerCountWidth));
 		        		
 		        		// The comment is a ';' list. "ML" or "FL" replaces the caption so far with
 		        		// a leader prefix, and any other entry is appended. For example, "ML;Ash"
 		        		// shows "Male Leader: Ash".
-		        		var pList	= ent.comment.Split(';');
-		        		string pCaption = null;
-		        		pCaption		= String.Empty;
-		        		for (var j=0; j < pList.Length; j++)
+		        		var commentParts	= host.comment.Split(';');
+		        		string leaderCaption = String.Empty;
+		        		for (var j=0; j < commentParts.Length; j++)
 		        		{
-		        			var pl	= pList[j];
-		        			if (pl == "ML") pCaption = "Male Leader: ";
-		        			else if (pl == "FL") pCaption = "Female Leader: ";
-		        			else if (!filteredPlayers.ContainsKey(pList[j])) 
-		        				pCaption	+=((!Lexicon.ValidPlayerName(pList[j]))) ? "FILTERED" : pList[j];
+		        			var part	= commentParts[j];
+		        			if (part == "ML") leaderCaption = "Male Leader: ";
+		        			else if (part == "FL") leaderCaption = "Female Leader: ";
+		        			else if (!filteredPlayers.ContainsKey(commentParts[j])) 
+		        				leaderCaption	+=((!Lexicon.ValidPlayerName(commentParts[j]))) ? "FILTERED" : commentParts[j];
 		        			else
 		        			{
-		        				pCaption	+= pList[j];
-		        				filteredPlayers[pList[j]]	=1;
+		        				leaderCaption	+= commentParts[j];
+		        				filteredPlayers[commentParts[j]]	=1;
 		        			}
 		        		}
 
-		        		GUILayout.Label(pCaption, txt, GUILayout.Width(leaderInfoWidth));
+		        		GUILayout.Label(leaderCaption, labelStyle, GUILayout.Width(leaderInfoWidth));
 		        		GUILayout.FlexibleSpace();
 			       		GUILayout.EndHorizontal();
 			        	GUILayout.Space(buttonVSpace);

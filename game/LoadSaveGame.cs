@@ -13,7 +13,7 @@ public class LoadSaveGame : MonoBehaviour
 	public static bool selectLoadFile = false;
 	public static bool selectSaveFile = false;
 	public static string savePath = string.Empty;
-	public static string PSC = "/";
+	public static string pathSeparator = "/";
 	/// <summary>
 	/// Prefix for PlayerPrefs keys read by IntPref, FloatPref and StringPref. It stays empty until
 	/// Load sets it to loadedString, so those reads then use "SAVED_" keys.
@@ -32,19 +32,19 @@ public class LoadSaveGame : MonoBehaviour
 	
 	/// <summary>
 	/// Builds savePath with a trailing separator, because file names are appended directly as
-	/// savePath + nm. On a Windows player this gives USERPROFILE\My Documents\WolfQuest\, and
+	/// savePath + fileName. On a Windows player this gives USERPROFILE\My Documents\WolfQuest\, and
 	/// HOME/WolfQuest/ elsewhere.
 	/// </summary>
 	public static void Init() 
 	{
-		PSC = Path.DirectorySeparatorChar.ToString();
+		pathSeparator = Path.DirectorySeparatorChar.ToString();
 		
 		if(Application.platform == RuntimePlatform.WindowsPlayer)
-			savePath = System.Environment.GetEnvironmentVariable("USERPROFILE") + PSC + "My Documents";
+			savePath = System.Environment.GetEnvironmentVariable("USERPROFILE") + pathSeparator + "My Documents";
 		else
 			savePath = System.Environment.GetEnvironmentVariable("HOME");
 		
-		savePath += PSC + "WolfQuest" + PSC;		
+		savePath += pathSeparator + "WolfQuest" + pathSeparator;		
 		
 		// make sure directory exists, or create one
 		if (!Directory.Exists(savePath))
@@ -60,19 +60,19 @@ public class LoadSaveGame : MonoBehaviour
 	/// For example, after Load, IntPref("Wolf Sex", 0) reads the key "SAVED_Wolf Sex". Before any
 	/// Load it reads "Wolf Sex".
 	/// </summary>
-	public static int IntPref(string nm, int def)
+	public static int IntPref(string key, int defaultValue)
 	{
-		return PlayerPrefs.GetInt(loadedFlag + nm, def);
+		return PlayerPrefs.GetInt(loadedFlag + key, defaultValue);
 	}
 
-	public static float FloatPref(string nm, float def)
+	public static float FloatPref(string key, float defaultValue)
 	{
-		return PlayerPrefs.GetFloat(loadedFlag + nm, def);
+		return PlayerPrefs.GetFloat(loadedFlag + key, defaultValue);
 	}
 
-	public static string StringPref(string nm, string def)
+	public static string StringPref(string key, string defaultValue)
 	{
-		return PlayerPrefs.GetString(loadedFlag + nm, def);
+		return PlayerPrefs.GetString(loadedFlag + key, defaultValue);
 	}
 	
 	
@@ -192,9 +192,9 @@ public class LoadSaveGame : MonoBehaviour
 					
 						
 					// kill the menu
-					Splash cscScript = (Splash)FindObjectOfType(typeof(Splash));
-					if(cscScript)
-					    cscScript.doGUIStuff = false;
+					Splash splash = (Splash)FindObjectOfType(typeof(Splash));
+					if(splash)
+					    splash.doGUIStuff = false;
 					   
 					// show the huntingbasics alert
 					((QuestAlert)FindObjectOfType(typeof(QuestAlert))).ShowAlert(4);
@@ -232,13 +232,13 @@ public class LoadSaveGame : MonoBehaviour
 	/// spawn point, so the wolf reaches its saved position only when this moves the spawn point
 	/// first.
 	/// </summary>
-	public static void PreLoad(string nm) 
+	public static void PreLoad(string fileName) 
 	{
-		print ("Pre-loading saved data from: " + nm + " at " + Time.time);
+		print ("Pre-loading saved data from: " + fileName + " at " + Time.time);
 		SaveGameFacade save;
-		save = SaveGameFacade.ReadSave(savePath+nm);
+		save = SaveGameFacade.ReadSave(savePath+fileName);
 		Bounds boundary = new Bounds();
-		Transform sc;
+		Transform spawnPoint;
 		
 		// compute the boundaries of the save area
 		GameObject fence = GameObject.Find("Outer fence 2k");
@@ -267,25 +267,25 @@ public class LoadSaveGame : MonoBehaviour
 		}
 		
 		// parent wolf to spawn point, then move it to the resume position
-		sc = GameObject.Find("WolfPlayerSpawn").transform;
-		sc.position = save.pcData.wolf.location;
-		sc.rotation = save.pcData.wolf.rotation;
+		spawnPoint = GameObject.Find("WolfPlayerSpawn").transform;
+		spawnPoint.position = save.pcData.wolf.location;
+		spawnPoint.rotation = save.pcData.wolf.rotation;
 	}
 	
-	public static void Load (string nm) 
+	public static void Load (string fileName) 
 	{
 		// Set first, so every later preference read uses the "SAVED_" keys written below.
 		loadedFlag = loadedString;
 		
-		print ("Loading saved data from: '" + nm + "' at " + Time.time);
+		print ("Loading saved data from: '" + fileName + "' at " + Time.time);
 		
 		// open save file
 		SaveGameFacade save;
-		save = SaveGameFacade.ReadSave(savePath+nm);
+		save = SaveGameFacade.ReadSave(savePath+fileName);
 							
 		// serve as the object parent for relocating to the saved position
 		Bounds boundary = new Bounds();
-		Transform sc;
+		Transform spawnPoint;
 				
 		Physiology myWolf = (Physiology)WolfWalker.singleton.GetComponent(typeof(Physiology));
 		
@@ -298,10 +298,10 @@ public class LoadSaveGame : MonoBehaviour
 		boundary.Encapsulate(fence.transform.Find("Right").position);
 		
 		// parent wolf to spawn point, then move it to the load position
-		sc = GameObject.Find("WolfPlayerSpawn").transform;
+		spawnPoint = GameObject.Find("WolfPlayerSpawn").transform;
 		// Copies the spawn point's position and rotation, which PreLoad set from the saved wolf.
-		WolfWalker.singleton.transform.position = sc.position;
-		WolfWalker.singleton.transform.rotation = sc.rotation;
+		WolfWalker.singleton.transform.position = spawnPoint.position;
+		WolfWalker.singleton.transform.rotation = spawnPoint.rotation;
 				
 		// save some data for when Player Select returns so the preferences can be updated
 		var wlf = save.pcData.wolf;
@@ -351,12 +351,12 @@ public class LoadSaveGame : MonoBehaviour
 			StrangerWolfTrigger.SetFirstMateFound(true);
 			
 			var mate = save.pcData.mate;
-			SaveGameFacade.Wolf mywolf = mate.wolf;
+			SaveGameFacade.Wolf mateWolf = mate.wolf;
 			// An empty saved name is replaced before SetupMate receives it.
-			if(mywolf.name == string.Empty) mywolf.name = "MyMate";  // emergency name
+			if(mateWolf.name == string.Empty) mateWolf.name = "MyMate";  // emergency name
 			
 			// The mate is created at the spawn point, the same position the player wolf was given.
-			GameObject mateObj = MissionFSM.main.InstantiateMate(WolfWalker.singleton.transform, sc.position);
+			GameObject mateObj = MissionFSM.main.InstantiateMate(WolfWalker.singleton.transform, spawnPoint.position);
 			
 			// configure systems 
 			((WolfMeters)FindObjectOfType(typeof(WolfMeters))).SetMateStatus(true);
@@ -366,17 +366,17 @@ public class LoadSaveGame : MonoBehaviour
 			
 			// order matters here
 			Physiology matePhys = (Physiology)mateObj.GetComponent(typeof(Physiology));
-			matePhys.SetupMate((Physiology)WolfWalker.singleton.GetComponent(typeof(Physiology)), mywolf.name, mywolf.health, mywolf.energy);
+			matePhys.SetupMate((Physiology)WolfWalker.singleton.GetComponent(typeof(Physiology)), mateWolf.name, mateWolf.health, mateWolf.energy);
 			// After setup, a negative health value is replaced with full health.
 			if(matePhys.health < 0)
 				matePhys.health = matePhys.maxHealth;
 			
 			// configure pelts and display children
-			mywolf.name = Lexicon.FilteredName(mywolf.name);
-			((PlayerNameDisplay)mateObj.GetComponent(typeof(PlayerNameDisplay))).wolfName = mywolf.name;
-			WolfPelts wolfSink = (WolfPelts)mateObj.GetComponentInChildren(typeof(WolfPelts));
-			wolfSink.SetPeltColor(mywolf.color, mateObj.transform);
-			wolfSink.SetPeltTexture(mywolf.peltIndex, mateObj.transform);
+			mateWolf.name = Lexicon.FilteredName(mateWolf.name);
+			((PlayerNameDisplay)mateObj.GetComponent(typeof(PlayerNameDisplay))).wolfName = mateWolf.name;
+			WolfPelts matePelts = (WolfPelts)mateObj.GetComponentInChildren(typeof(WolfPelts));
+			matePelts.SetPeltColor(mateWolf.color, mateObj.transform);
+			matePelts.SetPeltTexture(mateWolf.peltIndex, mateObj.transform);
 			mateObj.BroadcastMessage("SetMate", WolfWalker.singleton.transform);
 			
 						
@@ -392,7 +392,7 @@ public class LoadSaveGame : MonoBehaviour
 		// configure npc triggers to save state
 		foreach(StrangerWolfTrigger trigger in triggers) {
 			
-			// find the npc stats associated with this npp object
+			// find the npc stats associated with this pack object
 			foreach(SaveGameFacade.StrangerStatistics npcStat in save.pcData.npcsMetData) {
 				// if the stranger pack prefab id is the same as the saved npcmetdata, then use those counters
 				if(npcStat.triggerName == trigger.npcPackPrefab.gameObject.name) {					
@@ -408,10 +408,10 @@ public class LoadSaveGame : MonoBehaviour
 		foreach(SaveGameFacade.StrangerWolf stranger in save.strangerWolves) {
 			// Packs are found by object name, and any stranger whose pack is not in the scene is
 			// skipped.
-			GameObject npp = GameObject.Find(stranger.packName);
-			if(npp) {
-				NPCPackDefinition nppDef = (NPCPackDefinition)npp.GetComponent(typeof(NPCPackDefinition));   // strays are on debugdef, found packs are on packdef
-				NPCWolfDefinition npcDef = nppDef.GetMemberByName(stranger.name);
+			GameObject packObject = GameObject.Find(stranger.packName);
+			if(packObject) {
+				NPCPackDefinition packDef = (NPCPackDefinition)packObject.GetComponent(typeof(NPCPackDefinition));   // strays are on debugdef, found packs are on packdef
+				NPCWolfDefinition npcDef = packDef.GetMemberByName(stranger.name);
 				npcDef.isDead = !stranger.isAlive;
 			}
 		}
@@ -419,13 +419,13 @@ public class LoadSaveGame : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Writes savePath + nm, with nm including the extension.
+	/// Writes savePath + fileName, with fileName including the extension.
 	/// </summary>
-	public static void Save (string nm) 
+	public static void Save (string fileName) 
 	{		
 		// open writable savegame, with this name
 		SaveGameFacade save;
-		save = SaveGameFacade.NewSave(savePath+nm);
+		save = SaveGameFacade.NewSave(savePath+fileName);
 		
 		Physiology myPhys = (Physiology)WolfWalker.singleton.GetComponent(typeof(Physiology));
 		
@@ -474,9 +474,9 @@ public class LoadSaveGame : MonoBehaviour
 			myMate.energy = mate.energy;
 			
 			// now, cosmetics via WolfPelts attached to children
-			WolfPelts mp = (WolfPelts)mate.GetComponentInChildren(typeof(WolfPelts));
-			myMate.peltIndex = mp.peltIndex;
-			myMate.color = mp.peltColor;
+			WolfPelts matePelts = (WolfPelts)mate.GetComponentInChildren(typeof(WolfPelts));
+			myMate.peltIndex = matePelts.peltIndex;
+			myMate.color = matePelts.peltColor;
 			
 			// finally, make the savedata object
 			SaveGameFacade.MateData matedata = new SaveGameFacade.MateData();
@@ -527,13 +527,13 @@ public class LoadSaveGame : MonoBehaviour
 					continue;
 				}
 				
-				var wolfer = new SaveGameFacade.StrangerWolf();
+				var strangerWolf = new SaveGameFacade.StrangerWolf();
 				// The pack object name and member object name are what Load uses with
 				// GameObject.Find and GetMemberByName.
-				wolfer.packName = pack.gameObject.name;
-				wolfer.name = pack.packMembers[memberIndex].gameObject.name;
-				wolfer.isAlive = !pack.packMembers[memberIndex].isDead;
-				strays.Add(wolfer);
+				strangerWolf.packName = pack.gameObject.name;
+				strangerWolf.name = pack.packMembers[memberIndex].gameObject.name;
+				strangerWolf.isAlive = !pack.packMembers[memberIndex].isDead;
+				strays.Add(strangerWolf);
 			}
 			
 		}
@@ -560,10 +560,10 @@ public class LoadSaveGame : MonoBehaviour
 	    
 		// fill with timestamps on creation
 	    for(int i = 0; i < cachedFiles.Length; i++ ) {
-	    	FileInfo next = cachedFiles[i];
-	    	string nm = next.Name;
-	    	string tt = next.LastWriteTime.ToString("g");
-	    	saveList[nm] = tt;
+	    	FileInfo file = cachedFiles[i];
+	    	string fileName = file.Name;
+	    	string timeStamp = file.LastWriteTime.ToString("g");
+	    	saveList[fileName] = timeStamp;
 	    }
 	    return saveList;
 	}
@@ -592,10 +592,10 @@ public class LoadSaveGame : MonoBehaviour
 	    return retVal;
 	}
 	
-	public static string TimeForSave(string nm)
+	public static string TimeForSave(string fileName)
 	{
-		// nm must include the extension. An unknown name returns null.
-		return saveList[nm] as string;
+		// fileName must include the extension. An unknown name returns null.
+		return saveList[fileName] as string;
 	}
 		
 }// LoadSaveGame

@@ -53,14 +53,13 @@ public class MultiplayerWindow : MonoBehaviour
 
 	public virtual void Start()
 	{
-		MultiplayerWindow multiplayerWindow = this;
-		startWindow = (StartMultiplayerWindow)((Component)this).GetComponent(typeof(StartMultiplayerWindow));
-		joinWindow = (JoinMultiplayerWindow)((Component)this).GetComponent(typeof(JoinMultiplayerWindow));
-		splash = (Splash)((Component)this).GetComponent(typeof(Splash));
+		startWindow = (StartMultiplayerWindow)GetComponent(typeof(StartMultiplayerWindow));
+		joinWindow = (JoinMultiplayerWindow)GetComponent(typeof(JoinMultiplayerWindow));
+		splash = (Splash)GetComponent(typeof(Splash));
 		// Centres the window using integer division: a 1024-wide screen with windowWidth 450 gives
 		// x = 287.
 		windowRect = checked(new Rect((float)((Screen.width - windowWidth) / 2), (float)((Screen.height - windowHeight) / 2), (float)windowWidth, (float)windowHeight));
-		multiplayerWindow.FetchOnlineWords();
+		FetchOnlineWords();
 	}
 
 	/// <summary>
@@ -69,12 +68,12 @@ public class MultiplayerWindow : MonoBehaviour
 	/// </summary>
 	public virtual void FetchOnlineWords()
 	{
-		TextAsset val = null;
-		WWW val2 = new WWW(lexiconURL);
+		TextAsset wordList = null;
+		WWW download = new WWW(lexiconURL);
 		float startTime = Time.realtimeSinceStartup;
 		// This loop never yields, so Start does not return until the download finishes or
 		// downloadTimeout real-time seconds pass. realtimeSinceStartup ignores Time.timeScale.
-		while (!val2.isDone)
+		while (!download.isDone)
 		{
 			if (!(Time.realtimeSinceStartup > startTime + downloadTimeout))
 			{
@@ -82,50 +81,50 @@ public class MultiplayerWindow : MonoBehaviour
 			}
 			Lexicon.PopulateBadWords(badWords.text);
 			Lexicon.Populate(lexicon.text);
-			Debug.Log((object)"Lexicon download stalled");
-			Debug.Log((object)"Using built-in words");
+			Debug.Log("Lexicon download stalled");
+			Debug.Log("Using built-in words");
 			return;
 		}
 		// useLocalWords forces the built-in lists even after a successful download, in which case
 		// the logged error is null.
-		if (val2.error != null || useLocalWords)
+		if (download.error != null || useLocalWords)
 		{
 			Lexicon.PopulateBadWords(badWords.text);
 			Lexicon.Populate(lexicon.text);
-			Debug.Log((object)val2.error);
-			Debug.Log((object)"Using built-in words");
+			Debug.Log(download.error);
+			Debug.Log("Using built-in words");
 			return;
 		}
-		AssetBundle assetBundle = val2.assetBundle;
-		if ((bool)assetBundle)
+		AssetBundle assetBundle = download.assetBundle;
+		if (assetBundle)
 		{
-			val = (TextAsset)assetBundle.Load("badwords", typeof(TextAsset));
+			wordList = (TextAsset)assetBundle.Load("badwords", typeof(TextAsset));
 		}
-		if ((bool)val)
+		if (wordList)
 		{
-			Lexicon.PopulateBadWords(val.text);
-			Debug.Log((object)"Using online bad words");
+			Lexicon.PopulateBadWords(wordList.text);
+			Debug.Log("Using online bad words");
 		}
 		else
 		{
 			Lexicon.PopulateBadWords(badWords.text);
-			Debug.Log((object)"Bad words not found -- using built-in bad words");
+			Debug.Log("Bad words not found -- using built-in bad words");
 		}
-		if ((bool)assetBundle)
+		if (assetBundle)
 		{
-			// This load replaces the bad-words asset in val, so the lexicon check below never sees
-			// it.
-			val = (TextAsset)assetBundle.Load("lexicon", typeof(TextAsset));
+			// This load replaces the bad-words asset in wordList, so the lexicon check below never
+			// sees it.
+			wordList = (TextAsset)assetBundle.Load("lexicon", typeof(TextAsset));
 		}
-		if ((bool)val)
+		if (wordList)
 		{
-			Lexicon.Populate(val.text);
-			Debug.Log((object)"Using online lexicon");
+			Lexicon.Populate(wordList.text);
+			Debug.Log("Using online lexicon");
 		}
 		else
 		{
 			Lexicon.Populate(lexicon.text);
-			Debug.Log((object)"Lexicon not found -- using built-in lexicon");
+			Debug.Log("Lexicon not found -- using built-in lexicon");
 		}
 	}
 
@@ -149,15 +148,14 @@ public class MultiplayerWindow : MonoBehaviour
 
 	public virtual void WindowFunction(int windowID)
 	{
-		MultiplayerWindow multiplayerWindow = this;
 		if (windowID != 9)
 		{
 			return;
 		}
 		GUILayout.Space(30f);
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-		GUILayout.BeginVertical(new GUILayoutOption[0]);
-		GUILayout.Label((string)"Start New Game", (GUIStyle)"centered_label", new GUILayoutOption[0]);
+		GUILayout.BeginHorizontal();
+		GUILayout.BeginVertical();
+		GUILayout.Label("Start New Game", "centered_label");
 		GUILayout.Space((float)buttonVSpace);
 		if (GUILayout.Button("New Open Game", new GUILayoutOption[1]
 		{
@@ -167,7 +165,7 @@ public class MultiplayerWindow : MonoBehaviour
 			// The argument selects a private game. Each button closes this window after opening
 			// its sub-window.
 			startWindow.Open(false);
-			multiplayerWindow.ToggleGUI();
+			ToggleGUI();
 		}
 		if (GUILayout.Button("New Private Game", new GUILayoutOption[1]
 		{
@@ -175,12 +173,12 @@ public class MultiplayerWindow : MonoBehaviour
 		}))
 		{
 			startWindow.Open(true);
-			multiplayerWindow.ToggleGUI();
+			ToggleGUI();
 		}
 		GUILayout.EndVertical();
 		GUILayout.FlexibleSpace();
-		GUILayout.BeginVertical(new GUILayoutOption[0]);
-		GUILayout.Label((string)"Join a Game", (GUIStyle)"centered_label", new GUILayoutOption[0]);
+		GUILayout.BeginVertical();
+		GUILayout.Label("Join a Game", "centered_label");
 		GUILayout.Space((float)buttonVSpace);
 		if (GUILayout.Button("Join Open Game", new GUILayoutOption[1]
 		{
@@ -188,7 +186,7 @@ public class MultiplayerWindow : MonoBehaviour
 		}))
 		{
 			joinWindow.Open(false);
-			multiplayerWindow.ToggleGUI();
+			ToggleGUI();
 		}
 		if (GUILayout.Button("Join Private Game", new GUILayoutOption[1]
 		{
@@ -196,19 +194,19 @@ public class MultiplayerWindow : MonoBehaviour
 		}))
 		{
 			joinWindow.Open(true);
-			multiplayerWindow.ToggleGUI();
+			ToggleGUI();
 		}
 		GUILayout.EndVertical();
 		GUILayout.EndHorizontal();
 		GUILayout.Space((float)checked(buttonVSpace * 2));
-		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+		GUILayout.BeginHorizontal();
 		GUILayout.FlexibleSpace();
 		// Escape acts on key-up. Use() consumes the event so later GUI code in the same frame does
 		// not react to it again.
-		if (GUILayout.Button("Back to Start Menu", new GUILayoutOption[0]) || (Event.current.keyCode == KeyCode.Escape && Event.current.type == EventType.KeyUp))
+		if (GUILayout.Button("Back to Start Menu") || (Event.current.keyCode == KeyCode.Escape && Event.current.type == EventType.KeyUp))
 		{
 			Event.current.Use();
-			multiplayerWindow.ToggleGUI();
+			ToggleGUI();
 			splash.ToggleGUI(true);
 		}
 		GUILayout.FlexibleSpace();

@@ -82,14 +82,14 @@ public class OptionsMenu : MonoBehaviour
 	{
 		compass = (CompassController)UnityEngine.Object.FindObjectOfType(typeof(CompassController));
 		dialogs = (QuestAlert)UnityEngine.Object.FindObjectOfType(typeof(QuestAlert));
-		qualityMenu = (QualityMenu)((Component)this).GetComponent(typeof(QualityMenu));
-		quitWindow = (QuitWindow)((Component)this).GetComponent(typeof(QuitWindow));
+		qualityMenu = (QualityMenu)GetComponent(typeof(QualityMenu));
+		quitWindow = (QuitWindow)GetComponent(typeof(QuitWindow));
 		chat = (ChatWindow)GameObject.Find("Chat Window").GetComponent(typeof(ChatWindow));
 		map = (WorldMap)GameObject.Find("Map Plane").GetComponent(typeof(WorldMap));
-		credits = (CreditsWindow)((Component)this).GetComponent(typeof(CreditsWindow));
-		help = (KeyboardLegendWindow)((Component)this).GetComponent(typeof(KeyboardLegendWindow));
-		textHelp = (HelpWindow)((Component)this).GetComponent(typeof(HelpWindow));
-		statsPanel = (StatsWindow)((Component)this).GetComponent(typeof(StatsWindow));
+		credits = (CreditsWindow)GetComponent(typeof(CreditsWindow));
+		help = (KeyboardLegendWindow)GetComponent(typeof(KeyboardLegendWindow));
+		textHelp = (HelpWindow)GetComponent(typeof(HelpWindow));
+		statsPanel = (StatsWindow)GetComponent(typeof(StatsWindow));
 		uiCam = GameObject.Find("UI Camera");
 		scentCam = (Camera)GameObject.Find("Scent Camera").GetComponent(typeof(Camera));
 		missionManager = (MissionFSM)UnityEngine.Object.FindObjectOfType(typeof(MissionFSM));
@@ -105,10 +105,9 @@ public class OptionsMenu : MonoBehaviour
 
 	public virtual void Update()
 	{
-		OptionsMenu optionsMenu = this;
 		if (UnityEngine.Input.GetButtonDown("Options") && !childOpen)
 		{
-			optionsMenu.ToggleGUI();
+			ToggleGUI();
 		}
 	}
 
@@ -130,7 +129,7 @@ public class OptionsMenu : MonoBehaviour
 			return;
 		}
 		WindowManager.otherIsOpen = !WindowManager.otherIsOpen;
-		if (!doGUIStuff && (bool)walker && ((Behaviour)walker).enabled)
+		if (!doGUIStuff && walker && walker.enabled)
 		{
 			controlsWereOn = true;
 		}
@@ -162,7 +161,7 @@ public class OptionsMenu : MonoBehaviour
 		statsPanel.doGUIStuff = false;
 		LoadSaveGame.selectLoadFile = false;
 		LoadSaveGame.selectSaveFile = false;
-		if ((bool)missionManager)
+		if (missionManager)
 		{
 			if (doGUIStuff)
 			{
@@ -189,7 +188,7 @@ public class OptionsMenu : MonoBehaviour
 			}
 			if (controlsWereOn)
 			{
-				((Behaviour)walker).enabled = true;
+				walker.enabled = true;
 			}
 			hudWasOn = false;
 			controlsWereOn = false;
@@ -200,9 +199,9 @@ public class OptionsMenu : MonoBehaviour
 		// Opening unlocks the cursor, stops player movement and hides the HUD, compass cameras and
 		// hint.
 		Screen.lockCursor = false;
-		if ((bool)walker)
+		if (walker)
 		{
-			((Behaviour)walker).enabled = false;
+			walker.enabled = false;
 		}
 		uiCam.active = false;
 		compass.ShowHideCompassCams(false);
@@ -218,7 +217,7 @@ public class OptionsMenu : MonoBehaviour
 		if (lvl == NetworkController.mainGameLevel && LoadSaveGame.saveName != string.Empty)
 		{
 			LoadSaveGame.PreLoad(LoadSaveGame.saveName);
-			while (!(bool)WolfWalker.singleton)
+			while (!WolfWalker.singleton)
 			{
 				yield return 1;
 			}
@@ -255,21 +254,20 @@ public class OptionsMenu : MonoBehaviour
 
 	public virtual void WindowFunction(int windowID)
 	{
-		OptionsMenu optionsMenu = this;
 		if (windowID != 0)
 		{
 			return;
 		}
 		GUILayout.Space(30f);
-		if (GUILayout.Button("Resume Game", new GUILayoutOption[0]))
+		if (GUILayout.Button("Resume Game"))
 		{
-			optionsMenu.ToggleGUI();
+			ToggleGUI();
 		}
 		GUILayout.Space((float)buttonVSpace);
-		if (GUILayout.Button("New Game", new GUILayoutOption[0]))
+		if (GUILayout.Button("New Game"))
 		{
 			// ToggleGUI closes the menu and releases the window lock before level 0 reloads.
-			optionsMenu.ToggleGUI();
+			ToggleGUI();
 			UnityScript.Lang.UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(QuestAlert)), "ShowAlert", new object[1] { 4 }, typeof(MonoBehaviour));
 			UnityEngine.Object.Destroy(GameObject.Find("Theme-Music"));
 			Application.LoadLevel(0);
@@ -277,15 +275,15 @@ public class OptionsMenu : MonoBehaviour
 		GUILayout.Space((float)buttonVSpace);
 		// Load and save are offered only offline, when the mission manager allows it and no
 		// respawn is pending. Otherwise disabled buttons keep the layout the same.
-		if (!RuntimeServices.ToBool(RuntimeServices.GetProperty(NetworkController.main, "doNetworking")) && (bool)missionManager && missionManager.GetLoadSaveLock() && !missionManager.GetRespawnStatus())
+		if (!RuntimeServices.ToBool(RuntimeServices.GetProperty(NetworkController.main, "doNetworking")) && missionManager && missionManager.GetLoadSaveLock() && !missionManager.GetRespawnStatus())
 		{
-			if (GUILayout.Button("Load Game", new GUILayoutOption[0]))
+			if (GUILayout.Button("Load Game"))
 			{
 				LoadSaveGame.selectLoadFile = true;
 				LoadSaveGame.CacheFilenames();
 			}
 			GUILayout.Space((float)buttonVSpace);
-			if (GUILayout.Button("Save Game", new GUILayoutOption[0]))
+			if (GUILayout.Button("Save Game"))
 			{
 				LoadSaveGame.selectSaveFile = true;
 				LoadSaveGame.CacheFilenames();
@@ -293,14 +291,14 @@ public class OptionsMenu : MonoBehaviour
 		}
 		else
 		{
-			GUILayout.Button("Load Game", (GUIStyle)"button_disabled", new GUILayoutOption[0]);
+			GUILayout.Button("Load Game", "button_disabled");
 			GUILayout.Space((float)buttonVSpace);
-			GUILayout.Button("Save Game", (GUIStyle)"button_disabled", new GUILayoutOption[0]);
+			GUILayout.Button("Save Game", "button_disabled");
 		}
 		GUILayout.Space((float)buttonVSpace);
 		if (!RuntimeServices.ToBool(RuntimeServices.GetProperty(NetworkController.main, "doNetworking")))
 		{
-			if (GUILayout.Button("Player Stats", new GUILayoutOption[0]))
+			if (GUILayout.Button("Player Stats"))
 			{
 				// This hides only this window, without calling ToggleGUI. The lock, stopped
 				// controls and hidden HUD therefore stay in effect while the stats panel is open.
@@ -310,26 +308,26 @@ public class OptionsMenu : MonoBehaviour
 		}
 		else
 		{
-			GUILayout.Button("Player Stats", (GUIStyle)"button_disabled", new GUILayoutOption[0]);
+			GUILayout.Button("Player Stats", "button_disabled");
 		}
 		GUILayout.Space((float)buttonVSpace);
-		if (GUILayout.Button("Game Settings", new GUILayoutOption[0]))
+		if (GUILayout.Button("Game Settings"))
 		{
 			doGUIStuff = false;
 			qualityMenu.doGUIStuff = true;
 		}
 		GUILayout.Space((float)buttonVSpace);
-		if (GUILayout.Button("Interface Help", new GUILayoutOption[0]))
+		if (GUILayout.Button("Interface Help"))
 		{
 			help.doGUIStuff = true;
 		}
 		GUILayout.Space((float)buttonVSpace);
-		if (GUILayout.Button("Credits", new GUILayoutOption[0]))
+		if (GUILayout.Button("Credits"))
 		{
 			credits.doGUIStuff = true;
 		}
 		GUILayout.Space((float)buttonVSpace);
-		if (GUILayout.Button("Quit Game", new GUILayoutOption[0]))
+		if (GUILayout.Button("Quit Game"))
 		{
 			quitWindow.doGUIStuff = true;
 		}

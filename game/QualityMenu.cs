@@ -111,8 +111,8 @@ public class QualityMenu : MonoBehaviour
 		// window gives x 262 and y 234.
 		windowRect = new Rect((float)((Screen.width - windowWidth) / 2), (float)((Screen.height - windowHeight) / 2), (float)windowWidth, (float)windowHeight);
 		// Preferences are stored as "True"/"False" strings. Any other stored value reads as false.
-		string text = PlayerPrefs.GetString("Show FPS", "False");
-		if (text == "True")
+		string prefValue = PlayerPrefs.GetString("Show FPS", "False");
+		if (prefValue == "True")
 		{
 			fpsCounter.enabled = true;
 		}
@@ -120,8 +120,8 @@ public class QualityMenu : MonoBehaviour
 		{
 			fpsCounter.enabled = false;
 		}
-		text = PlayerPrefs.GetString("Show Tutorials", "True");
-		if (text == "True")
+		prefValue = PlayerPrefs.GetString("Show Tutorials", "True");
+		if (prefValue == "True")
 		{
 			dialogs.showTutorials = true;
 		}
@@ -129,8 +129,8 @@ public class QualityMenu : MonoBehaviour
 		{
 			dialogs.showTutorials = false;
 		}
-		text = PlayerPrefs.GetString("Enable Shadows", "False");
-		if (text == "True")
+		prefValue = PlayerPrefs.GetString("Enable Shadows", "False");
+		if (prefValue == "True")
 		{
 			shadowsEnabled = true;
 		}
@@ -188,40 +188,40 @@ public class QualityMenu : MonoBehaviour
 			GUILayout.Space(30f);
 			// Draws from the live level rather than userQualitySetting. A pick only takes effect
 			// through the GUI.changed block below.
-			userQualitySetting = (UnityEngine.QualityLevel)GUILayout.Toolbar((int)QualitySettings.currentLevel, qualityStrings, new GUILayoutOption[0]);
+			userQualitySetting = (UnityEngine.QualityLevel)GUILayout.Toolbar((int)QualitySettings.currentLevel, qualityStrings);
 			GUILayout.Space((float)buttonVSpace);
 
 			// Draw/ Shadow
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+			GUILayout.BeginHorizontal();
 
-			GUILayout.BeginVertical(new GUILayoutOption[0]);
-			GUILayout.Label("Terrain & Tree Draw Distance: " + Mathf.Round(Camera.main.farClipPlane) + "m", new GUILayoutOption[0]);
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-			GUILayout.Label("Near", new GUILayoutOption[0]);
+			GUILayout.BeginVertical();
+			GUILayout.Label("Terrain & Tree Draw Distance: " + Mathf.Round(Camera.main.farClipPlane) + "m");
+			GUILayout.BeginHorizontal();
+			GUILayout.Label("Near");
 			// The slider shows the camera's current far clip, so changes made by a preset appear
 			// here too. The minimum is 100 m.
 			drawDist = GUILayout.HorizontalSlider(Camera.main.farClipPlane, 100f, drawDistances[5], new GUILayoutOption[]
 			{
 				GUILayout.Width(225f)
 			});
-			GUILayout.Label("Far", new GUILayoutOption[0]);
+			GUILayout.Label("Far");
 			GUILayout.FlexibleSpace();
 			GUILayout.EndHorizontal();
 			GUILayout.Space((float)buttonVSpace);
-			GUILayout.Label("Grass Draw Distance: " + Mathf.Round(theTerrain.detailObjectDistance) + "m", new GUILayoutOption[0]);
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-			GUILayout.Label("Near", new GUILayoutOption[0]);
+			GUILayout.Label("Grass Draw Distance: " + Mathf.Round(theTerrain.detailObjectDistance) + "m");
+			GUILayout.BeginHorizontal();
+			GUILayout.Label("Near");
 			detailDist = GUILayout.HorizontalSlider(theTerrain.detailObjectDistance, 0f, detailDrawDistances[5], new GUILayoutOption[]
 			{
 				GUILayout.Width(225f)
 			});
-			GUILayout.Label("Far", new GUILayoutOption[0]);
+			GUILayout.Label("Far");
 			GUILayout.FlexibleSpace();
 			GUILayout.EndHorizontal();
 			GUILayout.EndVertical();
 
 			// Shadows
-			GUILayout.BeginVertical(new GUILayoutOption[0]);
+			GUILayout.BeginVertical();
 			GUILayout.FlexibleSpace();
 			// The shadow toggle exists only on Good, Beautiful and Fantastic on cards that are not
 			// slow. Otherwise the flag is forced false on every repaint.
@@ -247,31 +247,31 @@ public class QualityMenu : MonoBehaviour
 			// End draw/shadow
 
 			// Music volume.
-			GUILayout.Label("Music Volume:", new GUILayoutOption[0]);
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-			GUILayout.Label("Off", new GUILayoutOption[0]);
+			GUILayout.Label("Music Volume:");
+			GUILayout.BeginHorizontal();
+			GUILayout.Label("Off");
 			// The slider reads volumeSetting. newVol is applied only when GUI.changed fires.
 			newVol = GUILayout.HorizontalSlider(volumeSetting, 0f, 1f, new GUILayoutOption[]
 			{
 				GUILayout.Width(300f)
 			});
-			GUILayout.Label("Full", new GUILayoutOption[0]);
+			GUILayout.Label("Full");
 			GUILayout.FlexibleSpace();
 			GUILayout.EndHorizontal();
 			GUILayout.Space((float)buttonVSpace);
 			// End volume
 
 			// Wolf steering sensitivity.
-			GUILayout.Label("Wolf Steering Speed Sensitivity (Mouse & Keys):", new GUILayoutOption[0]);
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-			GUILayout.Label("Slow", new GUILayoutOption[0]);
+			GUILayout.Label("Wolf Steering Speed Sensitivity (Mouse & Keys):");
+			GUILayout.BeginHorizontal();
+			GUILayout.Label("Slow");
 			// The slider range comes from the player. Reset restores the player's default, not the
 			// saved value.
 			steerScale = GUILayout.HorizontalSlider(steerScale, playerControl.GetMinRotationScale(), playerControl.GetMaxRotationScale(), new GUILayoutOption[]
 			{
 				GUILayout.Width(300f)
 			});
-			GUILayout.Label("Fast", new GUILayoutOption[0]);
+			GUILayout.Label("Fast");
 			GUILayout.FlexibleSpace();
 			if (GUILayout.Button("Reset", new GUILayoutOption[]
 			{
@@ -286,7 +286,7 @@ public class QualityMenu : MonoBehaviour
 			// End wolf sensitivity
 
 			// Framerate
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+			GUILayout.BeginHorizontal();
 			fpsCounter.enabled = GUILayout.Toggle(fpsCounter.enabled, "Show Framerate", new GUILayoutOption[]
 			{
 				GUILayout.Height((float)mainMenu.buttonHeight)
@@ -311,7 +311,7 @@ public class QualityMenu : MonoBehaviour
 			GUILayout.Space((float)buttonVSpace);
 
 			// Button
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+			GUILayout.BeginHorizontal();
 			GUILayout.FlexibleSpace();
 			// Return on key-up also confirms. Use() consumes the event so it is not handled again
 			// this frame.
@@ -389,12 +389,12 @@ public class QualityMenu : MonoBehaviour
 	/// </summary>
 	public void SettingsByQualityLevel()
 	{
-		object obj = null;
-		// Water is optional. With no "Water Features" object, obj stays null and the water loops
+		object waters = null;
+		// Water is optional. With no "Water Features" object, waters stays null and the water loops
 		// are skipped.
 		if (GameObject.Find("Water Features"))
 		{
-			obj = GameObject.Find("Water Features").GetComponentsInChildren(typeof(Water));
+			waters = GameObject.Find("Water Features").GetComponentsInChildren(typeof(Water));
 		}
 		var level = QualitySettings.currentLevel;
 		if (level == UnityEngine.QualityLevel.Fastest)
@@ -409,9 +409,9 @@ public class QualityMenu : MonoBehaviour
 			theTerrain.heightmapMaximumLOD = 1;
 			theTerrain.heightmapPixelError = this.pixelErrors[0];
 			theTerrain.treeMaximumFullLODCount = this.maxTreeCounts[0];
-			if (RuntimeServices.ToBool(obj))
+			if (RuntimeServices.ToBool(waters))
 			{
-				IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(obj);
+				IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(waters);
 				while (enumerator.MoveNext())
 				{
 					Water water = (Water)RuntimeServices.Coerce(enumerator.Current, typeof(Water));
@@ -434,14 +434,14 @@ public class QualityMenu : MonoBehaviour
 			theTerrain.heightmapMaximumLOD = 1;
 			theTerrain.heightmapPixelError = this.pixelErrors[1];
 			theTerrain.treeMaximumFullLODCount = this.maxTreeCounts[1];
-			if (RuntimeServices.ToBool(obj))
+			if (RuntimeServices.ToBool(waters))
 			{
-				IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator(obj);
-				while (enumerator2.MoveNext())
+				IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(waters);
+				while (enumerator.MoveNext())
 				{
-					Water water2 = (Water)RuntimeServices.Coerce(enumerator2.Current, typeof(Water));
-					water2.m_WaterMode = Water.WaterMode.Simple;
-					UnityRuntimeServices.Update(enumerator2, water2);
+					Water water = (Water)RuntimeServices.Coerce(enumerator.Current, typeof(Water));
+					water.m_WaterMode = Water.WaterMode.Simple;
+					UnityRuntimeServices.Update(enumerator, water);
 				}
 			}
 			SetShadows(false);
@@ -457,14 +457,14 @@ public class QualityMenu : MonoBehaviour
 			theTerrain.heightmapMaximumLOD = 0;
 			theTerrain.heightmapPixelError = this.pixelErrors[2];
 			theTerrain.treeMaximumFullLODCount = this.maxTreeCounts[2];
-			if (RuntimeServices.ToBool(obj))
+			if (RuntimeServices.ToBool(waters))
 			{
-				IEnumerator enumerator3 = UnityRuntimeServices.GetEnumerator(obj);
-				while (enumerator3.MoveNext())
+				IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(waters);
+				while (enumerator.MoveNext())
 				{
-					Water water3 = (Water)RuntimeServices.Coerce(enumerator3.Current, typeof(Water));
-					water3.m_WaterMode = Water.WaterMode.Reflective;
-					UnityRuntimeServices.Update(enumerator3, water3);
+					Water water = (Water)RuntimeServices.Coerce(enumerator.Current, typeof(Water));
+					water.m_WaterMode = Water.WaterMode.Reflective;
+					UnityRuntimeServices.Update(enumerator, water);
 				}
 			}
 			SetShadows(false);
@@ -480,14 +480,14 @@ public class QualityMenu : MonoBehaviour
 			theTerrain.heightmapMaximumLOD = 0;
 			theTerrain.heightmapPixelError = this.pixelErrors[3];
 			theTerrain.treeMaximumFullLODCount = this.maxTreeCounts[3];
-			if (RuntimeServices.ToBool(obj))
+			if (RuntimeServices.ToBool(waters))
 			{
-				IEnumerator enumerator4 = UnityRuntimeServices.GetEnumerator(obj);
-				while (enumerator4.MoveNext())
+				IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(waters);
+				while (enumerator.MoveNext())
 				{
-					Water water4 = (Water)RuntimeServices.Coerce(enumerator4.Current, typeof(Water));
-					water4.m_WaterMode = Water.WaterMode.Reflective;
-					UnityRuntimeServices.Update(enumerator4, water4);
+					Water water = (Water)RuntimeServices.Coerce(enumerator.Current, typeof(Water));
+					water.m_WaterMode = Water.WaterMode.Reflective;
+					UnityRuntimeServices.Update(enumerator, water);
 				}
 			}
 			SetShadows(shadowsEnabled);
@@ -503,14 +503,14 @@ public class QualityMenu : MonoBehaviour
 			theTerrain.heightmapMaximumLOD = 0;
 			theTerrain.heightmapPixelError = this.pixelErrors[4];
 			theTerrain.treeMaximumFullLODCount = this.maxTreeCounts[4];
-			if (RuntimeServices.ToBool(obj))
+			if (RuntimeServices.ToBool(waters))
 			{
-				IEnumerator enumerator5 = UnityRuntimeServices.GetEnumerator(obj);
-				while (enumerator5.MoveNext())
+				IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(waters);
+				while (enumerator.MoveNext())
 				{
-					Water water5 = (Water)RuntimeServices.Coerce(enumerator5.Current, typeof(Water));
-					water5.m_WaterMode = Water.WaterMode.Refractive;
-					UnityRuntimeServices.Update(enumerator5, water5);
+					Water water = (Water)RuntimeServices.Coerce(enumerator.Current, typeof(Water));
+					water.m_WaterMode = Water.WaterMode.Refractive;
+					UnityRuntimeServices.Update(enumerator, water);
 				}
 			}
 			SetShadows(shadowsEnabled);
@@ -528,14 +528,14 @@ public class QualityMenu : MonoBehaviour
 			theTerrain.heightmapMaximumLOD = 0;
 			theTerrain.heightmapPixelError = this.pixelErrors[5];
 			theTerrain.treeMaximumFullLODCount = this.maxTreeCounts[5];
-			if (RuntimeServices.ToBool(obj))
+			if (RuntimeServices.ToBool(waters))
 			{
-				IEnumerator enumerator6 = UnityRuntimeServices.GetEnumerator(obj);
-				while (enumerator6.MoveNext())
+				IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(waters);
+				while (enumerator.MoveNext())
 				{
-					Water water6 = (Water)RuntimeServices.Coerce(enumerator6.Current, typeof(Water));
-					water6.m_WaterMode = Water.WaterMode.Refractive;
-					UnityRuntimeServices.Update(enumerator6, water6);
+					Water water = (Water)RuntimeServices.Coerce(enumerator.Current, typeof(Water));
+					water.m_WaterMode = Water.WaterMode.Refractive;
+					UnityRuntimeServices.Update(enumerator, water);
 				}
 			}
 			SetShadows(shadowsEnabled);
@@ -547,10 +547,10 @@ public class QualityMenu : MonoBehaviour
 	/// lighting, soft shadows, forced per-pixel sun and lightMap. Off: lightmapped terrain, no
 	/// shadows, forced per-vertex sun and lightMapTreeShadows.
 	/// </summary>
-	public void SetShadows(bool flag)
+	public void SetShadows(bool enableShadows)
 	{
 		Light light = (Light)GameObject.Find("Sun single light").GetComponent(typeof(Light));
-		if (flag)
+		if (enableShadows)
 		{
 			theTerrain.lighting = TerrainLighting.Pixel;
 			light.shadows = LightShadows.Soft;

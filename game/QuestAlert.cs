@@ -9,7 +9,7 @@ public class QuestAlert : MonoBehaviour
 {
 	public DialogContent[] content;
 
-	public Vector2 dimensions = new Vector2((float)500, (float)400);
+	public Vector2 dimensions = new Vector2(500f, 400f);
 
 	public GUISkin guiSkin;
 
@@ -53,14 +53,14 @@ public class QuestAlert : MonoBehaviour
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(listeners);
 		while (enumerator.MoveNext())
 		{
-			GameObject value = (GameObject)RuntimeServices.Coerce(enumerator.Current, typeof(GameObject));
+			GameObject listener = (GameObject)RuntimeServices.Coerce(enumerator.Current, typeof(GameObject));
 			// Destroyed listeners test false and are skipped. They are never removed from the
 			// list.
-			if (value)
+			if (listener)
 			{
 				// Listeners without an AlertDone method are ignored.
-				value.SendMessage("AlertDone", index, SendMessageOptions.DontRequireReceiver);
-				UnityRuntimeServices.Update(enumerator, value);
+				listener.SendMessage("AlertDone", index, SendMessageOptions.DontRequireReceiver);
+				UnityRuntimeServices.Update(enumerator, listener);
 			}
 		}
 	}
@@ -129,9 +129,9 @@ public class QuestAlert : MonoBehaviour
 	{
 		if (windowID == 19)
 		{
-			GUILayout.BeginVertical("frame", new GUILayoutOption[0]);
+			GUILayout.BeginVertical("frame");
 			GUILayout.Space(5f);
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+			GUILayout.BeginHorizontal();
 			GUILayout.Space(50f);
 			GUILayout.Box(icon, "blank_bg", new GUILayoutOption[]
 			{
@@ -139,7 +139,7 @@ public class QuestAlert : MonoBehaviour
 				GUILayout.Width(64f)
 			});
 			GUILayout.FlexibleSpace();
-			GUILayout.Label(currentDialog.headingText, "title", new GUILayoutOption[0]);
+			GUILayout.Label(currentDialog.headingText, "title");
 			GUILayout.FlexibleSpace();
 			GUILayout.Box(string.Empty, "blank_bg", new GUILayoutOption[]
 			{
@@ -149,14 +149,14 @@ public class QuestAlert : MonoBehaviour
 			GUILayout.Space(50f);
 			GUILayout.EndHorizontal();
 			GUILayout.Space(5f);
-			GUILayout.Label(currentDialog.bodyText.text, "small_text", new GUILayoutOption[0]);
+			GUILayout.Label(currentDialog.bodyText.text, "small_text");
 			if (showButton)
 			{
 				GUILayout.Space(5f);
-				GUILayout.BeginHorizontal(new GUILayoutOption[0]);
+				GUILayout.BeginHorizontal();
 				GUILayout.FlexibleSpace();
 
-				if (GUILayout.Button(currentDialog.buttonText, new GUILayoutOption[0]) || (Event.current.keyCode == KeyCode.Return && Event.current.type == EventType.KeyUp))
+				if (GUILayout.Button(currentDialog.buttonText) || (Event.current.keyCode == KeyCode.Return && Event.current.type == EventType.KeyUp))
 				{
 					// The window unlocks before the cursor is relocked. DIALOG_DONE is raised
 					// before listeners hear which dialog closed.

@@ -20,23 +20,23 @@ public class Splash : UnityEngine.MonoBehaviour
     public bool doGUIStuff = true;
     private int buttonWidth = 160;
     private UnityEngine.Rect loadSaveWindowRect = new UnityEngine.Rect();
-    private UnityEngine.Vector2 loadSaveWidthHeight = new UnityEngine.Vector2((float)550, (float)350);
+    private UnityEngine.Vector2 loadSaveWidthHeight = new UnityEngine.Vector2(550f, 350f);
     private string loadSaveTitle;
 
     public void Awake()
     {
         this.logoGraphic = (UnityEngine.GUITexture)base.GetComponent(typeof(UnityEngine.GUITexture));
         // Scales the logo to full screen height while keeping its aspect ratio. An inset of
-        // 1024x512 on a 768-high screen gives num 1536, so the inset becomes x -768, y -384, 1536
-        // wide, 767 high.
-        int num = (int)(this.logoGraphic.pixelInset.width / this.logoGraphic.pixelInset.height * UnityEngine.Screen.height);
-        this.logoGraphic.pixelInset = new UnityEngine.Rect((float)(num * -1 / 2), (float)(UnityEngine.Screen.height * -1 / 2), (float)num, (float)(UnityEngine.Screen.height - 1));
-        UnityEngine.GameObject gameObject = UnityEngine.GameObject.Find("Theme-Music");
-        gameObject.audio.volume = UnityEngine.PlayerPrefs.GetFloat("Music Volume", 0.8f);
-        gameObject.audio.Play();
+        // 1024x512 on a 768-high screen gives logoWidth 1536, so the inset becomes x -768, y -384,
+        // 1536 wide, 767 high.
+        int logoWidth = (int)(this.logoGraphic.pixelInset.width / this.logoGraphic.pixelInset.height * UnityEngine.Screen.height);
+        this.logoGraphic.pixelInset = new UnityEngine.Rect((float)(logoWidth * -1 / 2), (float)(UnityEngine.Screen.height * -1 / 2), (float)logoWidth, (float)(UnityEngine.Screen.height - 1));
+        UnityEngine.GameObject themeMusic = UnityEngine.GameObject.Find("Theme-Music");
+        themeMusic.audio.volume = UnityEngine.PlayerPrefs.GetFloat("Music Volume", 0.8f);
+        themeMusic.audio.Play();
         // Without this the music object, and the theme with it, would be destroyed on the next
         // scene load.
-        UnityEngine.Object.DontDestroyOnLoad(gameObject);
+        UnityEngine.Object.DontDestroyOnLoad(themeMusic);
         this.multiplayer = ((MultiplayerWindow)base.GetComponent(typeof(MultiplayerWindow)));
         this.customize = (CustomizeWolfWindow)UnityEngine.GameObject.Find("WolfPlayer").GetComponent("CustomizeWolfWindow");
         LoadSaveGame.Init();
@@ -46,15 +46,15 @@ public class Splash : UnityEngine.MonoBehaviour
         this.loadSaveWindowRect = new UnityEngine.Rect(
                     UnityEngine.Screen.width / 2 - this.loadSaveWidthHeight.x / 2,
                     UnityEngine.Screen.height / 2 + 40 - this.loadSaveWidthHeight.y / 2,
-                    (float)this.loadSaveWidthHeight.x, (float)this.loadSaveWidthHeight.y);
+                    this.loadSaveWidthHeight.x, this.loadSaveWidthHeight.y);
         print(this.dateText.text);
     }
 
-    public void ToggleGUI(object flag)
+    public void ToggleGUI(object show)
     {
-        // flag must hold a bool; any other type throws InvalidCastException.
-        this.doGUIStuff = (bool)flag;
-        this.logoGraphic.enabled = (bool)flag;
+        // show must hold a bool; any other type throws InvalidCastException.
+        this.doGUIStuff = (bool)show;
+        this.logoGraphic.enabled = (bool)show;
     }
 
     public void OnGUI()
@@ -74,7 +74,7 @@ public class Splash : UnityEngine.MonoBehaviour
             }
             // With buttonWidth 160 on a 768-high screen, the area starts 265 left of centre at y
             // 529.4. It is 505 wide and 228.6 high, ending about 10 pixels above the bottom.
-            UnityEngine.GUILayout.BeginArea(new UnityEngine.Rect(UnityEngine.Screen.width / 2 - this.buttonWidth * 1.5f - 25, UnityEngine.Screen.height - UnityEngine.Screen.height * .20f - 85, (float)25 + this.buttonWidth*3, UnityEngine.Screen.height * .20f +75));
+            UnityEngine.GUILayout.BeginArea(new UnityEngine.Rect(UnityEngine.Screen.width / 2 - this.buttonWidth * 1.5f - 25, UnityEngine.Screen.height - UnityEngine.Screen.height * .20f - 85, 25f + this.buttonWidth*3, UnityEngine.Screen.height * .20f +75));
 			
             UnityEngine.GUILayout.BeginHorizontal();
             UnityEngine.GUILayout.FlexibleSpace();

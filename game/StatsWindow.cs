@@ -38,7 +38,7 @@ public class StatsWindow : MonoBehaviour
 
 	public StatsWindow()
 	{
-		dimensions = new Vector2((float)600, (float)400);
+		dimensions = new Vector2(600f, 400f);
 		buttonVSpace = 7;
 		doGUIStuff = false;
 		// The order must match the order of the values added in ToggleGUI, because WindowFunction
@@ -79,8 +79,7 @@ public class StatsWindow : MonoBehaviour
 			statValues.Add(stats.dispersalMateEncounters);
 			// Rounds up to whole seconds before formatting. For example, 3725.2 becomes 3726,
 			// which shows as "01:02:06".
-			TimeSpan timeSpan = TimeSpan.FromSeconds((double)Mathf.Ceil(stats.timeInGame));
-			gameTime = timeSpan.ToString();
+			gameTime = TimeSpan.FromSeconds(Mathf.Ceil(stats.timeInGame)).ToString();
 			doGUIStuff = true;
 		}
 		else
@@ -105,12 +104,11 @@ public class StatsWindow : MonoBehaviour
 
 	public void WindowFunction(int windowID)
 	{
-		StatsWindow statsWindow = this;
 		if (windowID != 16)
 		{
 			return;
 		}
-		GUILayout.Space((float)40);
+		GUILayout.Space(40f);
 		GUILayout.BeginHorizontal();
 		GUILayout.BeginVertical(GUILayout.Width(dimensions.x / 2f - 30f));
 		GUILayout.BeginHorizontal();
@@ -129,7 +127,7 @@ public class StatsWindow : MonoBehaviour
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
 		GUILayout.FlexibleSpace();
-		if ((bool)WolfWalker.singleton.mate)
+		if (WolfWalker.singleton.mate)
 		{
 			GUILayout.Label("Mate Name:");
 		}
@@ -138,11 +136,11 @@ public class StatsWindow : MonoBehaviour
 			GUILayout.Label("Has a Mate:");
 		}
 		GUILayout.EndHorizontal();
-		if ((bool)WolfWalker.singleton.mate)
+		if (WolfWalker.singleton.mate)
 		{
 			// The extra space keeps this label column in line with the taller text field row when
 			// a mate exists.
-			GUILayout.Space((float)7);
+			GUILayout.Space(7f);
 		}
 		GUILayout.BeginHorizontal();
 		GUILayout.FlexibleSpace();
@@ -173,7 +171,7 @@ public class StatsWindow : MonoBehaviour
 		GUILayout.Label(string.Format("{0,0}", wolfPointer.phys.experience));
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
-		if ((bool)WolfWalker.singleton.mate)
+		if (WolfWalker.singleton.mate)
 		{
 			GUI.SetNextControlName("MateText");
 			// The mate name is limited to 8 characters.
@@ -192,7 +190,7 @@ public class StatsWindow : MonoBehaviour
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
 		// A modifier of 0.85 shows 15.0 and 1 shows 0.0. Values above 1 show as negative.
-		GUILayout.Label(string.Format("{0:0.0}", (wolfPointer.phys.staminaEnergyModifier - 1f) * (100f * -1f)));
+		GUILayout.Label(string.Format("{0:0.0}", (wolfPointer.phys.staminaEnergyModifier - 1f) * -100f));
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
 		GUILayout.Label(string.Format("{0:0.0}", wolfPointer.GetSpeed()));
@@ -204,16 +202,16 @@ public class StatsWindow : MonoBehaviour
 		GUILayout.EndHorizontal();
 		GUILayout.EndVertical();
 		GUILayout.BeginVertical();
-		scrollPosition = GUILayout.BeginScrollView(scrollPosition, GUILayout.Height((float)140));
+		scrollPosition = GUILayout.BeginScrollView(scrollPosition, GUILayout.Height(140f));
 		GUILayout.BeginVertical();
-		for (int num = 0; num < statStrings.Length; num = checked(num + 1))
+		for (int i = 0; i < statStrings.Length; i = checked(i + 1))
 		{
 			GUILayout.BeginHorizontal();
 			GUILayout.FlexibleSpace();
-			GUILayout.Label(statStrings[num] + ":", "small_text");
-			GUILayout.Space((float)10);
-			GUILayout.Label(statValues[num] + string.Empty, "small_text");
-			GUILayout.Space((float)10);
+			GUILayout.Label(statStrings[i] + ":", "small_text");
+			GUILayout.Space(10f);
+			GUILayout.Label(statValues[i] + string.Empty, "small_text");
+			GUILayout.Space(10f);
 			GUILayout.EndHorizontal();
 		}
 		GUILayout.EndVertical();
@@ -225,10 +223,10 @@ public class StatsWindow : MonoBehaviour
 		GUILayout.FlexibleSpace();
 		// Releasing Return also counts as Done. Use() consumes the event so that other controls do
 		// not handle it again.
-		if (GUILayout.Button("Done", GUILayout.Width((float)60)) || (Event.current.keyCode == KeyCode.Return && Event.current.type == EventType.KeyUp))
+		if (GUILayout.Button("Done", GUILayout.Width(60f)) || (Event.current.keyCode == KeyCode.Return && Event.current.type == EventType.KeyUp))
 		{
 			Event.current.Use();
-			if ((bool)WolfWalker.singleton.mate)
+			if (WolfWalker.singleton.mate)
 			{
 				// The name is applied only if filtering leaves it unchanged. Otherwise the field
 				// is replaced with the filtered text, the window stays open, and a second Done
@@ -240,7 +238,7 @@ public class StatsWindow : MonoBehaviour
 					// Turning the options menu back on before ToggleGUI closes this window returns
 					// the player to that menu.
 					mainMenu.doGUIStuff = true;
-					statsWindow.ToggleGUI();
+					ToggleGUI();
 				}
 				else
 				{
@@ -250,7 +248,7 @@ public class StatsWindow : MonoBehaviour
 			else
 			{
 				mainMenu.doGUIStuff = true;
-				statsWindow.ToggleGUI();
+				ToggleGUI();
 			}
 		}
 		GUILayout.FlexibleSpace();
