@@ -29,7 +29,7 @@ public class Carcass:MonoBehaviour {
 			StartCoroutine(SetTexture());
 		}
 		else {
-			vanishDestroyGO = ((transform.root)).gameObject;
+			vanishDestroyGO = transform.root.gameObject;
 			RemoveFromScene();
 		}
 	}
@@ -106,14 +106,14 @@ public class Carcass:MonoBehaviour {
 		if (bodyRenderer && bodyTextureNames != null && foodPoints != maxFoodPoints) {
 			// Truncation toward zero keeps the index in range, e.g. 4 textures, max 100: 60 gives
 			// 1.9, so 1; 0 gives -0.5, so 0; 99 gives 3.46, so 3. Full food is excluded above.
-			int n = (int) (foodPoints * bodyTextureNames.Length / maxFoodPoints - 0.5f);
-			bodyRenderer.renderer.material.mainTexture = (Texture) Resources.Load(bodyTextureNames[n]);
+			int stageIndex = (int) (foodPoints * bodyTextureNames.Length / maxFoodPoints - 0.5f);
+			bodyRenderer.renderer.material.mainTexture = (Texture) Resources.Load(bodyTextureNames[stageIndex]);
 			
 			//body movement animation
-			if (animationStageNames!=null && animationStageNames.Length > 0 && lastPlayedIndex > n) {
-				lastPlayedIndex = n;
-				animationObject.animation[animationStageNames[n]].wrapMode = WrapMode.Once;
-				animationObject.animation.Play(animationStageNames[n]);
+			if (animationStageNames!=null && animationStageNames.Length > 0 && lastPlayedIndex > stageIndex) {
+				lastPlayedIndex = stageIndex;
+				animationObject.animation[animationStageNames[stageIndex]].wrapMode = WrapMode.Once;
+				animationObject.animation.Play(animationStageNames[stageIndex]);
 				yield return new WaitForSeconds(animationObject.animation.clip.length);
 			}
 		}

@@ -23,7 +23,7 @@ public class CarcassTrigger:MonoBehaviour {
 	GameObject coyotesFlockInstance;
 	TerrainData terrainData;
 	Vector3 spawnPos;
-	public float groundHeight = 0.2f * -1;
+	public float groundHeight = -0.2f;
 	
 	public LayerMask terrainMask;
 	
@@ -31,7 +31,7 @@ public class CarcassTrigger:MonoBehaviour {
 
 	public void Start() {
 		// Needs a scene object named "MissionManager" that carries a MissionFSM.
-		missionManager = (MissionFSM) ((GameObject.Find("MissionManager"))).GetComponent(typeof(MissionFSM));
+		missionManager = (MissionFSM) GameObject.Find("MissionManager").GetComponent(typeof(MissionFSM));
 
 		//sets position appropriately above terrain
 		if (!terrainData && Terrain.activeTerrain) terrainData = Terrain.activeTerrain.terrainData;
@@ -57,11 +57,6 @@ public class CarcassTrigger:MonoBehaviour {
 		if (doit && !carcassIsActive) {
 			carcassIsActive = true;
 			
-			Terrain t = Terrain.activeTerrain;
-			TerrainData dat = null;
-			if(t)
-				dat = t.terrainData;
-			
 			// An existing instance, e.g. one set by ReplaceCarcassObject, is reused. The server
 			// spawns over the network, offline play spawns locally, and a client spawns nothing.
 			if (NetworkController.main.doNetworking && Network.isServer)
@@ -73,13 +68,13 @@ public class CarcassTrigger:MonoBehaviour {
 			// The ray starts 2 units up and runs 5, so ground up to 3 units below the carcass is
 			// found.
 			if (Physics.Raycast(carcassInstance.transform.position + Vector3.up * 2, Vector3.down, out hit, 5, terrainMask)) {
-				Vector3 f = carcassInstance.transform.TransformDirection(Vector3.forward);
-				Vector3 n = hit.normal;
+				Vector3 forward = carcassInstance.transform.TransformDirection(Vector3.forward);
+				Vector3 normal = hit.normal;
 				// This keeps the surface normal and bends forward onto the slope, so the carcass
 				// lies flat while keeping its heading.
-				Vector3.OrthoNormalize(ref n, ref f);
+				Vector3.OrthoNormalize(ref normal, ref forward);
 				Quaternion rot = Quaternion.identity;
-				rot.SetLookRotation(f,n);
+				rot.SetLookRotation(forward,normal);
 				carcassInstance.transform.rotation = rot;
 			}
 			

@@ -86,19 +86,19 @@ public class LayDownScentTrail : MonoBehaviour {
     stamp.isTrigger = true;
     
     // Add the ScentInfo script
-    ScentInfo tci = (ScentInfo)scent.AddComponent (typeof(ScentInfo));
-    tci.descriptor = animalDescriptor;
+    ScentInfo scentInfo = (ScentInfo)scent.AddComponent (typeof(ScentInfo));
+    scentInfo.descriptor = animalDescriptor;
     
     if (phys.isVeryLowHealth())
-      tci.descriptor += "\nVery Low Health!";
+      scentInfo.descriptor += "\nVery Low Health!";
     else if (phys.isLowHealth())
-      tci.descriptor += "\nLow Health!";
+      scentInfo.descriptor += "\nLow Health!";
     
-    tci.timeLaid = Time.time;
-    tci.scentGFX = (ParticleRenderer)this.renderer;
+    scentInfo.timeLaid = Time.time;
+    scentInfo.scentGFX = (ParticleRenderer)this.renderer;
     
     // Add to the scent controller
-    scentController.AddScent (tci);
+    scentController.AddScent (scentInfo);
     lastPositionLaid = transform.position;
   }
   
@@ -189,16 +189,16 @@ public class LayDownScentTrail : MonoBehaviour {
         stamp.isTrigger = true;
         
         // Add the ScentInfo script & fill it out
-        ScentInfo tci = (ScentInfo)scent.AddComponent (typeof(ScentInfo));
-        tci.descriptor = animalDescriptor;
+        ScentInfo scentInfo = (ScentInfo)scent.AddComponent (typeof(ScentInfo));
+        scentInfo.descriptor = animalDescriptor;
         
         // time laid is based on distance from center, 0 at edge of circle
         // and maxEnergy (or triggerRadius) at center
-        tci.timeLaid = Time.time - emitter.maxEnergy * (distFromCenter / triggerRadius);
-        tci.scentGFX = (ParticleRenderer)this.renderer;		
+        scentInfo.timeLaid = Time.time - emitter.maxEnergy * (distFromCenter / triggerRadius);
+        scentInfo.scentGFX = (ParticleRenderer)this.renderer;		
         
         // Add to scent controller
-        scentController.AddScent (tci);
+        scentController.AddScent (scentInfo);
         
         // The first segment does not need to draw
         if ((i == 0) && (!centerOnParticle)) {

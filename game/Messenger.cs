@@ -28,7 +28,7 @@ public class Messenger : MonoBehaviour
 
 	public static void PostDebug(string str)
 	{
-		if ((bool)singleton)
+		if (singleton)
 		{
 			singleton.StartCoroutine_Auto(singleton.PostMessage(str));
 		}
@@ -56,12 +56,12 @@ public class Messenger : MonoBehaviour
 		{
 			text += messages[i];
 		}
-		if ((bool)guiText)
+		if (guiText)
 		{
 			guiText.text = text;
 		}
 		yield return new WaitForSeconds(postingDelay);
-		if ((bool)guiText)
+		if (guiText)
 		{
 			guiText.text = string.Empty;
 		}

@@ -30,16 +30,15 @@ public class PlayerNameDisplay : MonoBehaviour
 
 	public virtual void Start()
 	{
-		PlayerNameDisplay playerNameDisplay = this;
 		// Requires a child named "POV". The name tag is anchored to its position.
-		pov = (Transform)((Component)((Transform)((Component)this).transform.Find("POV"))).GetComponent(typeof(Transform));
+		pov = transform.Find("POV");
 		map = (WorldMap)UnityEngine.Object.FindObjectOfType(typeof(WorldMap));
-		playerNameDisplay.ShowHideName(RuntimeServices.UnboxBoolean(RuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(TogglePlayerName)), "GetNametagStatus", new object[0])));
+		ShowHideName(RuntimeServices.UnboxBoolean(RuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(TogglePlayerName)), "GetNametagStatus", new object[0])));
 	}
 
-	public virtual void ShowHideName(bool flag)
+	public virtual void ShowHideName(bool show)
 	{
-		doGUIStuff = flag;
+		doGUIStuff = show;
 	}
 
 	public virtual void OnGUI()
@@ -66,9 +65,9 @@ public class PlayerNameDisplay : MonoBehaviour
 			// GUI y runs downward, so the screen y is flipped. The label's top-left corner sits on
 			// the projected point.
 			GUILayout.BeginArea(new Rect(pos.x, (float)Screen.height - pos.y, (float)windowWidth, (float)windowHeight));
-			GUILayout.BeginVertical(new GUILayoutOption[0]);
-			GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-			GUILayout.Label(wolfName, (GUIStyle)"player_name", new GUILayoutOption[0]);
+			GUILayout.BeginVertical();
+			GUILayout.BeginHorizontal();
+			GUILayout.Label(wolfName, "player_name");
 			GUILayout.FlexibleSpace();
 			GUILayout.EndHorizontal();
 			GUILayout.FlexibleSpace();

@@ -33,7 +33,7 @@ public class Teleports : MonoBehaviour
 		}
 		// Ignored while chat or a social scene is active, so pressing Jump there does not
 		// teleport.
-		if (Input.GetButtonUp("Jump") && (bool)triggerCreature && !ChatWindow.chatActive && !MissionFSM.main.GetSocialActive())
+		if (Input.GetButtonUp("Jump") && triggerCreature && !ChatWindow.chatActive && !MissionFSM.main.GetSocialActive())
 		{
 			triggerCreature.BroadcastMessage("Teleport", teleports[RuntimeServices.NormalizeArrayIndex(teleports, teleportIndex)]);
 			teleportIndex = checked(teleportIndex + 1);

@@ -20,20 +20,19 @@ public class TogglePlayerName : MonoBehaviour
 		if (Input.GetButtonDown("Player Info Toggle") && !ChatWindow.chatActive)
 		{
 			nametags = !nametags;
-			GameObject[] array = GameObject.FindGameObjectsWithTag("Player");
-			GameObject[] array2 = array;
-			int num = 0;
-			int length = array2.Length;
-			while (num < length)
+			GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
+			int i = 0;
+			int length = players.Length;
+			while (i < length)
 			{
-				GameObject gameObject = array2[num];
-				((PlayerNameDisplay)gameObject.GetComponent(typeof(PlayerNameDisplay))).ShowHideName(nametags);
-				num = checked(num + 1);
+				GameObject player = players[i];
+				((PlayerNameDisplay)player.GetComponent(typeof(PlayerNameDisplay))).ShowHideName(nametags);
+				i = checked(i + 1);
 			}
-			GameObject gameObject2 = GameObject.FindWithTag("Mate");
-			if ((bool)gameObject2)
+			GameObject mate = GameObject.FindWithTag("Mate");
+			if (mate)
 			{
-				((PlayerNameDisplay)gameObject2.GetComponent(typeof(PlayerNameDisplay))).ShowHideName(nametags);
+				((PlayerNameDisplay)mate.GetComponent(typeof(PlayerNameDisplay))).ShowHideName(nametags);
 			}
 		}
 	}
@@ -52,9 +51,9 @@ public class TogglePlayerName : MonoBehaviour
 		nametags = !nametags;
 	}
 
-	public void SetNametagStatus(bool flag)
+	public void SetNametagStatus(bool status)
 	{
-		nametags = flag;
+		nametags = status;
 	}
 
 	public void Main()

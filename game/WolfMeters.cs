@@ -52,7 +52,6 @@ public class WolfMeters : MonoBehaviour
 
 	public void Start()
 	{
-		WolfMeters wolfMeters = this;
 		// Frames are loaded by a 1-based number appended to "00", so frame 1 is "newhealth001".
 		// energyTex must be at least as long as healthTex.
 		for (int i = 0; i < healthTex.Length; i = checked(i + 1))
@@ -65,12 +64,12 @@ public class WolfMeters : MonoBehaviour
 		statusTex = (GUITexture)status.GetComponent(typeof(GUITexture));
 		Color color = statusTex.color;
 		// The status icon starts fully opaque but hidden.
-		float num = (color.a = 1f);
-		Color color2 = (statusTex.color = color);
+		color.a = 1f;
+		statusTex.color = color;
 		status.active = false;
 		statusBG.active = false;
-		wolfMeters.SetHealth(1f);
-		wolfMeters.SetEnergy(1f);
+		SetHealth(1f);
+		SetEnergy(1f);
 		InvokeRepeating("RefreshMeters", updateRate, updateRate);
 	}
 
@@ -79,7 +78,7 @@ public class WolfMeters : MonoBehaviour
 	/// </summary>
 	public void RefreshMeters()
 	{
-		if ((bool)phys)
+		if (phys)
 		{
 			SetHealth(phys.getHealthFraction());
 			SetEnergy(phys.energy);
@@ -99,31 +98,30 @@ public class WolfMeters : MonoBehaviour
 		IEnumerator enumerator = listeners.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
-			GameObject gameObject = (GameObject)RuntimeServices.Coerce(enumerator.Current, typeof(GameObject));
-			gameObject.SendMessage("SetWolf", wolf, SendMessageOptions.DontRequireReceiver);
+			GameObject listener = (GameObject)RuntimeServices.Coerce(enumerator.Current, typeof(GameObject));
+			listener.SendMessage("SetWolf", wolf, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 
 	public void SetPlayerWolf(GameObject theWolf)
 	{
-		WolfMeters wolfMeters = this;
 		// phys and walker are set before the listeners are notified.
 		wolf = theWolf;
 		phys = (Physiology)wolf.GetComponent(typeof(Physiology));
 		walker = (WolfWalker)wolf.GetComponent(typeof(WolfWalker));
-		wolfMeters.SendWolfToListeners();
+		SendWolfToListeners();
 	}
 
 	[Boo.Lang.DuckTyped]
 	public object GetName()
 	{
 		// The wolf's name is read from the GUIText on this same object.
-		return RuntimeServices.GetProperty(((Component)this).gameObject.GetComponent(typeof(GUIText)), "text");
+		return RuntimeServices.GetProperty(GetComponent(typeof(GUIText)), "text");
 	}
 
 	public void SetName(string myName)
 	{
-		RuntimeServices.SetProperty(((Component)this).gameObject.GetComponent(typeof(GUIText)), "text", myName);
+		RuntimeServices.SetProperty(GetComponent(typeof(GUIText)), "text", myName);
 	}
 
 	public float GetSpeed()
@@ -150,7 +148,7 @@ public class WolfMeters : MonoBehaviour
 		if (full)
 		{
 			GUI.skin = guiSkin;
-			GUILayout.BeginArea(new Rect(170f + (float)Screen.width * 0.05f, 65f + (float)Screen.height * 0.1f, (float)100, (float)30));
+			GUILayout.BeginArea(new Rect(170f + Screen.width * 0.05f, 65f + Screen.height * 0.1f, 100f, 30f));
 			GUILayout.Box("You're Full!", "plain_box");
 			GUILayout.EndArea();
 		}
@@ -184,18 +182,16 @@ public class WolfMeters : MonoBehaviour
 
 	public void SetHealth(object percent)
 	{
-		int num = 0;
 		// Percent must be numeric, because it is multiplied at runtime. With 10 frames, 1 picks
 		// index 9 and 0.5 picks index 4. Anything that rounds to 0 or 1 picks frame 0.
-		num = checked((int)Mathf.Clamp(Mathf.Round(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Multiply", healthTex.Length, percent))) - 1, 0f, healthTex.Length));
-		healthMeter.texture = healthTex[RuntimeServices.NormalizeArrayIndex(healthTex, num)];
+		int frame = checked((int)Mathf.Clamp(Mathf.Round(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Multiply", healthTex.Length, percent))) - 1, 0f, healthTex.Length));
+		healthMeter.texture = healthTex[RuntimeServices.NormalizeArrayIndex(healthTex, frame)];
 	}
 
 	public void SetEnergy(object percent)
 	{
-		int num = 0;
-		num = checked((int)Mathf.Clamp(Mathf.Round(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Multiply", energyTex.Length, percent))) - 1, 0f, energyTex.Length));
-		energyMeter.texture = energyTex[RuntimeServices.NormalizeArrayIndex(energyTex, num)];
+		int frame = checked((int)Mathf.Clamp(Mathf.Round(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Multiply", energyTex.Length, percent))) - 1, 0f, energyTex.Length));
+		energyMeter.texture = energyTex[RuntimeServices.NormalizeArrayIndex(energyTex, frame)];
 	}
 
 	public void Main()

@@ -25,13 +25,11 @@ public class WolfPelts : MonoBehaviour
 	/// </summary>
 	public void SetPeltTexture(int peltNum, Transform wolf)
 	{
-		System.Collections.IEnumerator enumerator = ((Component)wolf).GetComponentsInChildren(typeof(SkinnedMeshRenderer)).GetEnumerator();
+		System.Collections.IEnumerator enumerator = wolf.GetComponentsInChildren(typeof(SkinnedMeshRenderer)).GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			SkinnedMeshRenderer skinnedMeshRenderer = (SkinnedMeshRenderer)RuntimeServices.Coerce(enumerator.Current, typeof(SkinnedMeshRenderer));
-			Material material = skinnedMeshRenderer.material;
-			string[] array = textureNames;
-			material.mainTexture = (Texture)Resources.Load(array[RuntimeServices.NormalizeArrayIndex(array, peltNum)]);
+			skinnedMeshRenderer.material.mainTexture = (Texture)Resources.Load(textureNames[RuntimeServices.NormalizeArrayIndex(textureNames, peltNum)]);
 		}
 		peltIndex = peltNum;
 	}
@@ -42,8 +40,8 @@ public class WolfPelts : MonoBehaviour
 	/// </summary>
 	public void SetPeltColor(Color peltColor, Transform wolf)
 	{
-		SkinnedMeshRenderer skinnedMeshRenderer = (SkinnedMeshRenderer)((Component)wolf).GetComponentInChildren(typeof(SkinnedMeshRenderer));
-		((Renderer)skinnedMeshRenderer).material.color = peltColor;
+		SkinnedMeshRenderer skinnedMeshRenderer = (SkinnedMeshRenderer)wolf.GetComponentInChildren(typeof(SkinnedMeshRenderer));
+		skinnedMeshRenderer.material.color = peltColor;
 		this.peltColor = peltColor;
 	}
 
@@ -59,10 +57,7 @@ public class WolfPelts : MonoBehaviour
 		thumbs = new Texture2D[textureNames.Length];
 		for (int i = 0; i < textureNames.Length; i = checked(i + 1))
 		{
-			Texture2D[] array = thumbs;
-			int num = RuntimeServices.NormalizeArrayIndex(array, i);
-			string[] array2 = textureNames;
-			array[num] = (Texture2D)Resources.Load(array2[RuntimeServices.NormalizeArrayIndex(array2, i)] + "_thumb");
+			thumbs[i] = (Texture2D)Resources.Load(textureNames[i] + "_thumb");
 		}
 	}
 
