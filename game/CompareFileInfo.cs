@@ -7,12 +7,9 @@ using System.IO;
 public class CompareFileInfo : IComparer 
 {
 	public virtual  int  Compare( object  x ,   object  y   ) {
-		FileInfo  downloadInfo  =  null ;
-		FileInfo  localInfo  =  null ;
-		
-		downloadInfo = (((FileInfo)(y)) as FileInfo);
-		localInfo = (((FileInfo)(x)) as FileInfo);
+		FileInfo yInfo = (FileInfo)y;
+		FileInfo xInfo = (FileInfo)x;
 		// Arguments are swapped, so sorting puts the most recently written file first.
-		return DateTime.Compare(downloadInfo.LastWriteTime, localInfo.LastWriteTime);
+		return DateTime.Compare(yInfo.LastWriteTime, xInfo.LastWriteTime);
 	}
 }

@@ -94,52 +94,51 @@ public class DetermineSlowGraphicsCards : MonoBehaviour
         if (!UnityEngine.Object.FindObjectOfType(typeof(Terrain)) || !shaderDetectFragmentPrograms)
         {
             // Missing references are only logged.
-            Debug.Log((object)"Missing References in Terrain Performance!");
+            Debug.Log("Missing References in Terrain Performance!");
         }
         lowerDetail = false;
         if (shaderDetectFragmentPrograms && !shaderDetectFragmentPrograms.isSupported)
         {
-            Debug.Log((object)"Old graphics card detected");
+            Debug.Log("Old graphics card detected");
             lowerDetail = true;
         }
         // Names are lowercased, so every list entry must be lowercase.
-        string text = SystemInfo.graphicsDeviceName.ToLower();
-        string text2 = SystemInfo.graphicsDeviceVendor.ToLower();
-        if (text2.Contains("intel") && StringContainsAny(text, slowIntelCards))
+        string deviceName = SystemInfo.graphicsDeviceName.ToLower();
+        string vendor = SystemInfo.graphicsDeviceVendor.ToLower();
+        if (vendor.Contains("intel") && StringContainsAny(deviceName, slowIntelCards))
         {
-            Debug.Log((object)"Slow Intel card detected");
+            Debug.Log("Slow Intel card detected");
             lowerDetail = true;
         }
-        if (text2.Contains("nvidia") && StringContainsAny(text, slowNvidiaCards))
+        if (vendor.Contains("nvidia") && StringContainsAny(deviceName, slowNvidiaCards))
         {
-            Debug.Log((object)"Slow NVIDIA card detected");
+            Debug.Log("Slow NVIDIA card detected");
             lowerDetail = true;
         }
         // Any vendor string containing "ati" is checked against the ATI list.
-        if (text2.Contains("ati") && StringContainsAny(text, slowATICards))
+        if (vendor.Contains("ati") && StringContainsAny(deviceName, slowATICards))
         {
-            Debug.Log((object)"Slow ATI card detected");
+            Debug.Log("Slow ATI card detected");
             lowerDetail = true;
         }
         if (lowerDetail)
         {
-            MonoBehaviour.print((object)"Old or slow graphics card detected");
+            MonoBehaviour.print("Old or slow graphics card detected");
         }
         else
         {
-            MonoBehaviour.print((object)"Modern graphics card detected");
+            MonoBehaviour.print("Modern graphics card detected");
         }
     }
 
     /// <summary>
     /// Returns true on the first match. An empty array gives false.
     /// </summary>
-    private static bool StringContainsAny(string str, string[] arr)
+    private static bool StringContainsAny(string str, string[] cardNames)
     {
-        string[] array = arr;
-        foreach (string text in array)
+        foreach (string cardName in cardNames)
         {
-            if (str.Contains(text))
+            if (str.Contains(cardName))
             {
                 return true;
             }

@@ -17,9 +17,9 @@ public class Lexicon : MonoBehaviour
 	
 	public static string[] killStrings;
 	
-	public static string pregex = @"\p{P}";
+	public static string punctuationPattern = @"\p{P}";
 
-	public static Regex pr= new Regex(pregex);
+	public static Regex punctuationRegex= new Regex(punctuationPattern);
 
 	public static string filteredStr = "???";
 
@@ -110,8 +110,7 @@ public class Lexicon : MonoBehaviour
 		
 		string[] words = msg.Split(" "[0]);
 
-		string finalMsg = null;
-		finalMsg = string.Empty;
+		string finalMsg = string.Empty;
 
 		string curWord = null;
 		
@@ -130,7 +129,7 @@ public class Lexicon : MonoBehaviour
 					word = word.Replace(kill, string.Empty);
 				
 				// First, is the word there outright?
-				if(lexicon.ContainsKey(Regex.Replace(current, pregex, string.Empty))) curWord = word;
+				if(lexicon.ContainsKey(Regex.Replace(current, punctuationPattern, string.Empty))) curWord = word;
 				
 				// If the word wasn't in the dictionary, check tense
 				else
@@ -138,14 +137,14 @@ public class Lexicon : MonoBehaviour
 					foreach(string end in endings)
 					{
 						// "-ING"
-						if(lexicon.ContainsKey(Regex.Replace(current, end + pregex, string.Empty)) ||
+						if(lexicon.ContainsKey(Regex.Replace(current, end + punctuationPattern, string.Empty)) ||
 							// "-ED" where original ends in "E"
 						   lexicon.ContainsKey(Regex.Replace(current, end + "$", string.Empty) + "e") ||
 						 	// "-ED" where original doesn't end in "E"
 						   lexicon.ContainsKey(Regex.Replace(current, end + "$", string.Empty)))	
 						
 							// BUT don't let the filter filter the "ed" in a swear word (e.g. "fucked"
-							if(!badWords.ContainsKey(Regex.Replace(current, pregex, string.Empty)))
+							if(!badWords.ContainsKey(Regex.Replace(current, punctuationPattern, string.Empty)))
 							{
 								curWord = word;
 								break;
@@ -205,7 +204,7 @@ public class Lexicon : MonoBehaviour
 	public static bool ValidGameName(string nm)
 	{
 		// look for punctuation in the name
-		Match m = pr.Match(nm);
+		Match m = punctuationRegex.Match(nm);
 		bool validEntry = (ValidSingleWordNoSpace(nm));
 
 		// additional constraints for the recognition of a game room name
@@ -233,7 +232,7 @@ public class Lexicon : MonoBehaviour
 			string word = rawWord.Replace("\n", string.Empty);
 			string w = word.ToLower();
 
-			if (badWords.ContainsKey(Regex.Replace(w, pregex, string.Empty))) filteredMsg += word + " ";
+			if (badWords.ContainsKey(Regex.Replace(w, punctuationPattern, string.Empty))) filteredMsg += word + " ";
 
 		}
 		

@@ -4,7 +4,7 @@ using UnityEngine;
 public class ServerConnectionTester : MonoBehaviour {
   bool filterNATHosts = false;
   int serverPort = 38038;
-  int natCapable;
+  ConnectionTesterStatus connectionStatus;
   public bool serverOK = false;
   public string statusString = string.Empty;
   
@@ -20,42 +20,42 @@ public class ServerConnectionTester : MonoBehaviour {
 
     statusString = "Network connection test in progress...";
     serverOK = false;
-	  natCapable = (int)Network.TestConnection (retest);
+	  connectionStatus = Network.TestConnection (retest);
     
-    if (natCapable == -2) {  // -2 => ConnectionTesterStatus.Error
+    if (connectionStatus == ConnectionTesterStatus.Error) {
       statusString = "Problem determining NAT capabilities";
       Debug.Log (statusString);
     }
-    else if (natCapable == -1) {  // -1 => ConnectionTesterStatus.Undetermined
+    else if (connectionStatus == ConnectionTesterStatus.Undetermined) {
       statusString = "Network connection test in progress...";
       Debug.Log (statusString);
     }
-    else if (natCapable == 2) { // 2 => ConnectionTesterStatus.PublicIPIsConnectable
+    else if (connectionStatus == ConnectionTesterStatus.PublicIPIsConnectable) {
       statusString = "Directly connectable public IP address.";
       Network.useNat = false;
       serverOK = true;
       Debug.Log (statusString);
     }
-    else if (natCapable == 4) { // 4 => ConnectionTesterStatus.PublicIPNoServerStarted
+    else if (connectionStatus == ConnectionTesterStatus.PublicIPNoServerStarted) {
       statusString = "Public IP address but test server not initialized. Your game may still work.";
       Network.useNat = false;
       serverOK = true;
       Debug.Log (statusString);
     }
-    else if (natCapable == 3) { // 3 == ConnectionTesterStatus.PublicIPPortBlocked
+    else if (connectionStatus == ConnectionTesterStatus.PublicIPPortBlocked) {
       statusString = "Non-connectble public IP address (port " + serverPort +
         " blocked), open the port to run a server.";     
       Network.useNat = false;
       Debug.Log (statusString);
     }
-    else if (natCapable == 0) { // 0 == ConnectionTesterStatus.PrivateIPNoNATPunchthrough
+    else if (connectionStatus == ConnectionTesterStatus.PrivateIPNoNATPunchthrough) {
       statusString = "Cannot do NAT punchthrough, " +
         "impossible to run a server.";
       filterNATHosts = true;
       Network.useNat = false;
       Debug.Log (statusString);
     }
-    else if (natCapable == 1) { // 1 == ConnectionTesterStatus.PrivateIPHasNATPunchThrough
+    else if (connectionStatus == ConnectionTesterStatus.PrivateIPHasNATPunchThrough) {
       statusString = "NAT punchthrough capable. " +
           "Enabling NAT punchthrough functionality.";
       Network.useNat = true;
