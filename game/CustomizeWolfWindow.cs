@@ -157,17 +157,17 @@ public class CustomizeWolfWindow : MonoBehaviour
         pelts = (WolfPelts)transform.GetComponentInChildren(typeof(WolfPelts));
         // The window is shrunk to fit the screen height minus both margins. For example, a 600 px
         // screen gives 540, which replaces 700.
-        int num = Screen.height - 2 * screenMargin;
-        if (num < windowHeight)
+        int sizeLimit = Screen.height - 2 * screenMargin;
+        if (sizeLimit < windowHeight)
         {
-            windowHeight = num;
+            windowHeight = sizeLimit;
         }
         // Width is capped at 40% of the screen width minus the margin. For example, 1024 px gives
         // 0.8 × 1024 / 2 - 30 = 379.
-        num = (int)(0.8f * (float)Screen.width / 2f - (float)screenMargin);
-        if (num < windowWidth)
+        sizeLimit = (int)(0.8f * (float)Screen.width / 2f - (float)screenMargin);
+        if (sizeLimit < windowWidth)
         {
-            windowWidth = num;
+            windowWidth = sizeLimit;
         }
         // The window is pinned at the left margin and centred vertically.
         windowRect = new Rect(screenMargin, (Screen.height - windowHeight) / 2, windowWidth, windowHeight);
